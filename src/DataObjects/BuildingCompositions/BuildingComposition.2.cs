@@ -1,0 +1,13 @@
+using Chameleon.DataObjects.Enums;
+using Newtonsoft.Json;
+
+namespace Chameleon.DataObjects.BuildingCompositions
+{
+    /// <summary>
+    /// Notifies listeners with the composition that changed.
+    /// </summary>
+    public delegate void CompositionNotifyDelegate(BuildingComposition composition);
+
+    public delegate void CompositionTypeNotifyDelegate(BuildingComposition composition);
+
+}

@@ -1,0 +1,54 @@
+#region
+
+
+using Chameleon.Extensions;
+using Chameleon.UI.Forms;
+
+using Eto.Drawing;
+using Eto.Forms;
+
+using Rhino.DocObjects;
+
+#endregion
+
+namespace Chameleon.UI.Modals;
+
+/// <summary>
+/// Dialog that renames a sector both on the Rhino object and in ChameleonHandler.
+/// </summary>
+public class ChangeSectorNameModal : Dialog {
+    public ChangeSectorNameModal(RhinoObject obj) {
+        MinimumSize = new Size(250, 200);
+        Padding = new Padding(10);
+        Resizable = true;
+        Title = "Set sector name";
+
+        var textBox = new TextBox {
+            Text = obj.GetChameleonName()
+        };
+
+        var setButton = new Button {
+            Text = "Set name"
+        };
+
+        // Writes the name to the object first and then to the handler, so the two stay in step.
+        // The text is applied as typed, including an empty name.
+        setButton.Click += (sender, e) => {
+            obj.SetChameleonName(textBox.Text);
+            ChameleonHandler.Instance.RenameSector(obj.Id, textBox.Text);
+            Close();
+        };
+
+        Content = new StackLayout {
+            Orientation = Orientation.Vertical,
+            HorizontalContentAlignment = HorizontalAlignment.Stretch,
+            Spacing = 7,
+            Items = {
+                new Label { Text = "Sector name" },
+                textBox,
+                null,
+                setButton
+            }
+        };
+    }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Threading;
+
+namespace chameleon
+{
+	public class conversion
+	{
+		FileStream input;
+		FileStream output;		
+		BinaryReader reader;
+		StreamWriter writer;
+
+		Thread ReadThread;
+		Thread WriteThread;
+	
+		bool ShuttingDown;
+
+		long BytesRead;
+		bool Completed;
+		bool Cancelled;
+
+		engine Engine;
+		
+		public conversion(char DelimChar, int SelectionKey)
+		{
+			Engine = new engine();
+			Engine.DelimChar =DelimChar;
+			Engine.SelectionKey=SelectionKey;
+		}
+		
+		byte id;
+		ushort length;
+		byte[] buffer = new byte[1024];
+
+
+		public void Start(string infile, string outfile)
+		{
+			input = new FileStream(infile,FileMode.Open, FileAccess.Read);
+			reader = new BinaryReader(input);
+
+			output = new FileStream(outfile, FileMode.Create, FileAccess.Write);
+			writer = new StreamWriter(output);
+
+			BytesRead=0;
+			Completed=false;
+			Cancelled=false;
+
+			ReadThread = new Thread(new ThreadStart(Read));
+			ReadThread.Start();
+		}
+		public void Read()
+		{
+			Engine.CreateHeaderString();
+			writer.WriteLine(Engine.HeaderString);
+			while(!ShuttingDown)
+			{
+				try
+				{
+					id=reader.ReadByte();
+					BytesRead +=1;
+
+					length=reader.ReadUInt16();
+					BytesRead +=2;
+
+					buffer = reader.ReadBytes(length);
+					BytesRead+= length;
+
+					int outputit = Engine.Parse(id, length, ref buffer);
+			
+                    if(outputit==1)
+                    {
+                        writer.WriteLine(Engine.OutputString);
+                    }
+					
+				}
+				catch(Exception)
+				{
+					break;
+				}
+			}
+			if(ShuttingDown)
+			{
+				Cancelled=true;
+			}
+			Completed=true;
+			reader.Close();
+			writer.Close();
+			input.Close();
+			output.Close();
+		}
+		public int GetPercentComplete()
+		{
+			return((int)((BytesRead*100)/input.Length));
+		}
+
+		public bool Complete()
+		{
+			return(Completed);
+		}
+
+		public bool Abend()
+		{
+			return(Cancelled);
+		}
+		public void Cancel()
+		{
+			ShuttingDown=true;
+		}
+	}
+}
