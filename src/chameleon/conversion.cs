@@ -14,11 +14,12 @@ namespace chameleon
 		Thread ReadThread;
 		Thread WriteThread;
 	
-		bool ShuttingDown;
+		volatile bool ShuttingDown;
 
 		long BytesRead;
-		bool Completed;
-		bool Cancelled;
+		long InputLength;
+		volatile bool Completed;
+		volatile bool Cancelled;
 
 		engine Engine;
 		
@@ -38,6 +39,7 @@ namespace chameleon
 		{
 			input = new FileStream(infile,FileMode.Open, FileAccess.Read);
 			reader = new BinaryReader(input);
+			InputLength = input.Length;
 
 			output = new FileStream(outfile, FileMode.Create, FileAccess.Write);
 			writer = new StreamWriter(output);
@@ -83,15 +85,15 @@ namespace chameleon
 			{
 				Cancelled=true;
 			}
-			Completed=true;
 			reader.Close();
 			writer.Close();
 			input.Close();
 			output.Close();
+			Completed=true;
 		}
 		public int GetPercentComplete()
 		{
-			return((int)((BytesRead*100)/input.Length));
+			return((int)((BytesRead*100)/InputLength));
 		}
 
 		public bool Complete()

@@ -146,6 +146,7 @@ namespace chameleon
 
                 if(((FirstBin-StartBin)/Stride)+NumberOfBins==TotalBins && BeginOfSweep)
                 {
+                    BeginOfSweep=false;
                     return(1);
                 }
                 return(0);
@@ -222,6 +223,7 @@ namespace chameleon
 
                 if(((FirstBin-StartBin)/Stride)+NumberOfBins==TotalBins && BeginOfSweep)
                 {
+                    BeginOfSweep=false;
                     return(1);
                 }
                 return(0);

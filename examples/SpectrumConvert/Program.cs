@@ -1,0 +1,25 @@
+using System;
+using System.Threading;
+using chameleon;
+
+// Converts a binary spectrum-analyser log to delimited text: <input> <output> <selectionKey> [delimiter]
+static class Program
+{
+    static int Main(string[] args)
+    {
+        if (args.Length < 3)
+        {
+            Console.WriteLine("usage: SpectrumConvert <input> <output> <selectionKey> [delimiter]");
+            return 2;
+        }
+        var converter = new conversion(args.Length > 3 ? args[3][0] : ',', int.Parse(args[2]));
+        converter.Start(args[0], args[1]);
+        while (!converter.Complete())
+        {
+            Console.WriteLine(converter.GetPercentComplete() + "%");
+            Thread.Sleep(100);
+        }
+        Console.WriteLine(converter.Abend() ? "cancelled" : "complete: 100%");
+        return 0;
+    }
+}
