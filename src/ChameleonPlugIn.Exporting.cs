@@ -92,7 +92,7 @@ namespace Chameleon
         /// until an export task is posted.
         /// </summary>
         public ChameleonExporter() {
-            Thread exporterThread = new Thread(ResultsExporter);
+            Thread exporterThread = new Thread(ResultsExporter) { IsBackground = true };
             exporterThread.Start();
             
             RhinoDoc.BeginSaveDocument += RhinoDoc_BeginSaveDocument;
@@ -183,7 +183,7 @@ namespace Chameleon
         private void CloseWorkbook() {
             try {
                 _workBook.Close(false, Type.Missing, Type.Missing);
-                Marshal.ReleaseComObject(_workBook);
+                if (Marshal.IsComObject(_workBook)) Marshal.ReleaseComObject(_workBook);
             }
             finally {
                 _workBook = null;
@@ -275,9 +275,8 @@ namespace Chameleon
  
 
 
-                // Leaving the loop ends the thread for good; turning export on again later does
-                // not restart it.
-                if (!ChameleonPlugIn.Instance.PlugInSettingsHandler.ExcelExportEnabled) return;
+                // With export off the task is skipped; the thread waits for the next one.
+                if (!ChameleonPlugIn.Instance.PlugInSettingsHandler.ExcelExportEnabled) continue;
 
                 try {
 
@@ -333,8 +332,10 @@ namespace Chameleon
                 catch (Exception e) {
                     // On failure the workbook is closed and set to null, so later tasks are not
                     // exported until the workbook is opened again.
-                    _excel.ScreenUpdating = true;
-                    _excel.DisplayAlerts = true;
+                    if (_excel != null) {
+                        _excel.ScreenUpdating = true;
+                        _excel.DisplayAlerts = true;
+                    }
                     CloseWorkbook();
                     log.Error("Excel export failed", e);
                 }

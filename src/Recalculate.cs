@@ -20,7 +20,7 @@ namespace Chameleon
 
             // Runs the whole refresh straight away instead of waiting for idle; only objects
             // marked dirty are recalculated.
-            ChameleonHandler.Instance.OnChange(doc);
+            DocumentHandler.Instance.RecalculateAll(doc);
 
             return Result.Success;
         }

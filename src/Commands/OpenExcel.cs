@@ -23,8 +23,8 @@ public class OpenExcel : Command
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-        ChameleonHandler.Instance.OpenExcel(doc.Path);
-        ChameleonHandler.Instance.OnChange(doc);
+        ChameleonPlugIn.Instance.Exporter.OpenWorkbook(doc);
+        DocumentHandler.Instance.OnChange(doc);
 
         return Result.Success;
     }

@@ -1,5 +1,4 @@
 using Chameleon.UI.Panels;
-using Eto.Forms;
 using Rhino;
 using Rhino.Commands;
 using Rhino.UI;

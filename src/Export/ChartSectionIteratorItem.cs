@@ -3,10 +3,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using Chameleon.DataObjects;
 using Chameleon.DataObjects.Enums;
-using Chameleon.Displays.Data;
 using Chameleon.MainCalculator.ObjectFunctions;
-using Chameleon.Layers;
-using Chameleon.Viewer.SurveyStatistics;
 using Microsoft.Office.Interop.Excel;
 
 namespace Chameleon.Export

@@ -7,7 +7,6 @@ using Chameleon.DataObjects.Enums;
 using Chameleon.Extensions;
 using Chameleon.MainCalculator.ObjectFunctions;
 using Microsoft.Office.Interop.Excel;
-using MoreLinq;
 using Range = Microsoft.Office.Interop.Excel.Range;
 
 namespace Chameleon.Export

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using Chameleon.ChartManager;
 using Chameleon.DataObjects;
 using Chameleon.DataObjects.Enums;
 using Chameleon.MainCalculator.ObjectCategories;

@@ -1,5 +1,4 @@
 using Chameleon.DataObjects;
-using Chameleon.Entries.SettingsHandlers;
 using Chameleon.Extensions;
 using Microsoft.Office.Interop.Excel;
 using System;

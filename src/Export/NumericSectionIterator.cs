@@ -1,6 +1,5 @@
 using Chameleon.DataObjects;
 using Chameleon.DataObjects.Enums;
-using Chameleon.Entries.SettingsHandlers;
 using Chameleon.MainCalculator.ObjectCategories;
 using Chameleon.MainCalculator.ObjectFunctions;
 using System;

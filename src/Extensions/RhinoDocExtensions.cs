@@ -12,7 +12,6 @@ using Chameleon.MainCalculator.ObjectFunctions;
 using Chameleon.WebAppClient;
 using Chameleon.DataObjects;
 using Chameleon.DataObjects.Enums;
-using Chameleon.CategoryGenerator;
 
 namespace Chameleon.Extensions
 {

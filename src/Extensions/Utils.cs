@@ -37,11 +37,6 @@ namespace Chameleon.Extensions
             return string.Format(CultureInfo.InvariantCulture, _numFormat, value);
         }
 
-        public static string ToNumberString(this double d)
-        {
-            return FormatDouble(d);
-        }
-
         public static string ToRoundedNumberString(this double d)
         {
             // Math.Round rounds halves to even, so 2.5 becomes "2" and 3.5 becomes "4". The int
@@ -74,23 +69,6 @@ namespace Chameleon.Extensions
         public static string ToFormattedStringPrecise(this double d)
         {
             return FormatDouble(d);
-        }
-
-        public static bool IsHeightBeingChanged(this Rhino.Geometry.Transform transform)
-        {
-            // Similarity transforms (moves, rotations, uniform scales) are never reported as a
-            // height change.
-            if (transform.SimilarityType != Rhino.Geometry.TransformSimilarityType.NotSimilarity) return false;
-            // X and Y scale stay at 1 and there is no projective part, so only the Z extent can
-            // differ.
-            return (transform.M00 == 1.0 && transform.M11 == 1.0 && transform.M33 == 1.0);
-        }
-        public static bool IsXYDimensionBeingChanged(this Rhino.Geometry.Transform transform)
-        {
-            if (transform.SimilarityType != Rhino.Geometry.TransformSimilarityType.NotSimilarity) return false;
-            // Z scale stays at 1 while X or Y scale differs, so the footprint changes but the
-            // height does not.
-            return transform.M22 == 1.0 && transform.M33 == 1.0 && (transform.M00 != 1.0 || transform.M11 != 1.0);
         }
 
         public static Plane FindPlaneOrientedToCamera(this DisplayPipeline display, Point3d flagLocation, double width, double height)

@@ -7,7 +7,6 @@ using Rhino.FileIO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Chameleon.MainCalculator.ChameleonCurveManager;
 
 namespace Chameleon.Settings
 {

@@ -173,7 +173,7 @@ namespace Chameleon.Settings
                   {
                     // Create layers without asking user
                     var e = doc.BeginUndoRecord("Initialize version layers");
-                    doc.InitializeLayers(CurrentProject, overwriteSettings: true, askForConfirmation: false);
+                    doc.InitializeLayers(CurrentProject, true, true);
                     if (e != 0) doc.EndUndoRecord(e);
                   }
                 }

@@ -1,5 +1,4 @@
 using Eto.Forms;
-using Chameleon.DataObjects.GeometryCalculators;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.FileIO;

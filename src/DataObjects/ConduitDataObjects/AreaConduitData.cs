@@ -43,7 +43,7 @@ public class AreaConduitData: IDisplayable
 		{
 			// Any other geometry type leaves _displayedObject null, and Display then draws
 			// nothing.
-			_displayedObject = Rhino.Geometry.Brep.CreateFromMesh((Mesh)rhinoAreaObjectGeometry, closed:true);
+			_displayedObject = Rhino.Geometry.Brep.CreateFromMesh((Mesh)rhinoAreaObjectGeometry, true);
 		}
 
 		// The slight lift keeps the shaded face from fighting with the source geometry in depth.

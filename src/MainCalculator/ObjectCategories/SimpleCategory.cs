@@ -2,7 +2,6 @@ using Chameleon.DataObjects;
 using Chameleon.DataObjects.ConduitDataObjects;
 using Chameleon.DataObjects.Enums;
 using Chameleon.MainCalculator.ObjectFunctions;
-using Chameleon.Models.ObjectCategories;
 using Chameleon.WebAppClient.VersonedDataObjects;
 using Newtonsoft.Json;
 using System;

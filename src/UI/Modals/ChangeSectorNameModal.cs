@@ -2,7 +2,6 @@
 
 
 using Chameleon.Extensions;
-using Chameleon.UI.Forms;
 
 using Eto.Drawing;
 using Eto.Forms;

@@ -5,7 +5,6 @@ using Chameleon.DataObjects;
 using Chameleon.DataObjects.BuildingCompositions;
 using Chameleon.DataObjects.Enums;
 using Chameleon.Extensions;
-using Chameleon.UI.Forms;
 using Eto.Drawing;
 
 using Eto.Forms;

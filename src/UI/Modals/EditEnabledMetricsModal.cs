@@ -1,4 +1,3 @@
-using Chameleon.UI.Modals.Serialization;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

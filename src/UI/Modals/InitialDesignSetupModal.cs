@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Chameleon.DataObjects.ChameleonWorkflowDataObjects;
 using Chameleon.MainCalculator;
 using Chameleon.WebAppClient;
 using Eto.Drawing;

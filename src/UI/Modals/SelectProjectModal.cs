@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using Chameleon.DataObjects.ChameleonWorkflowDataObjects;
-using Chameleon.DataObjects.Converters;
 using Chameleon.MainCalculator;
-using Chameleon.MainCalculator.Sectors;
 using Newtonsoft.Json;
 using Eto.Forms;
 using Eto.Drawing;
