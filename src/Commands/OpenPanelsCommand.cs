@@ -33,10 +33,13 @@ namespace Chameleon.Commands
     public override string EnglishName => "chameleonpenanalyticspanels";
 
     /// <summary>
-    /// Returns success without opening any panel.
+    /// Opens the analysis panels: metrics and area distribution.
     /// </summary>
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
+      Panels.OpenPanel(typeof(MetricsPanel).GUID);
+      Panels.OpenPanel(typeof(AreaDistributionPanel).GUID);
+
       return Result.Success;
     }
   }

@@ -36,7 +36,7 @@ namespace Chameleon.UI
 			// Views are read from the htmlViews folder next to the plugin assembly; a missing file
 			// makes ReadAllText throw.
 			var pluginDirectoryPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			var viewContent = File.ReadAllText(Path.Combine(pluginDirectoryPath, $"htmlViews\\{viewName}.html"));
+			var viewContent = File.ReadAllText(Path.Combine(pluginDirectoryPath, "htmlViews", viewName + ".html"));
 
 			// An empty file is only reported to the user; replacement still runs and an empty
 			// string is returned.

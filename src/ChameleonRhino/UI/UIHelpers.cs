@@ -33,5 +33,28 @@ namespace ChameleonRhino.UI {
             return bm;
 
         }
+
+        /// <summary>
+        /// A plain label, vertically centred beside its control.
+        /// </summary>
+        public static Label GetLabel(string text) {
+            return new Label { Text = text, VerticalAlignment = VerticalAlignment.Center };
+        }
+
+        /// <summary>
+        /// A two-state checkbox; handlers cast Checked to bool.
+        /// </summary>
+        public static CheckBox GetCheckbox(bool isChecked) {
+            return new CheckBox { Checked = isChecked, ThreeState = false };
+        }
+
+        /// <summary>
+        /// A red warning shown while the plug-in has no valid licence; the caller toggles Visible.
+        /// </summary>
+        public static StackLayout GetMissingLicenseLabel() {
+            var layout = new StackLayout { HorizontalContentAlignment = HorizontalAlignment.Stretch };
+            layout.Items.Add(new Label { Text = "No valid licence: the analysis is off.", Style = "error_label_bold_centered" });
+            return layout;
+        }
     }
 }

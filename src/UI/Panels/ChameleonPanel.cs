@@ -47,8 +47,8 @@ public class ChameleonPanel : Components.StyledPanel {
         ChameleonPlugIn.Instance.LicenseChanged -= Instance_LicenseChanged;
     }
 
-    private void Instance_LicenseChanged(bool hasLicense) {
-        _errorLabelLayout.Visible = !hasLicense;
+    private void Instance_LicenseChanged() {
+        _errorLabelLayout.Visible = !ChameleonPlugIn.Instance.HasValidLicense;
     }
 
     private void InitializeComponents() {

@@ -48,7 +48,7 @@ namespace Chameleon.UI.ViewSettings
         private void InitializeComponents()
         {
             _openExcelOnLoadLabel = ChameleonRhino.UI.UIHelpers.GetLabel("Open Excel on load");
-            _openExcelOnLoad = ChameleonRhino.UI.UIHelpers.GetCheckbox(_plugin.ViewSettingsHandler.OpenExcelOnLoad);
+            _openExcelOnLoad = ChameleonRhino.UI.UIHelpers.GetCheckbox(_plugin.PlugInSettingsHandler.OpenExcelOnLoad);
 
             _openExcelButton = new Button
             {
@@ -97,7 +97,7 @@ namespace Chameleon.UI.ViewSettings
             // Every click runs both steps: the exporter call, then the scripted command. The
             // second RunScript argument is the echo flag, so the command is not echoed to the
             // command line.
-            _plugin.Exporter.OpenExcel(true);
+            _plugin.Exporter.ShowExcelApp();
             Rhino.RhinoApp.RunScript("_-chameleonpenexcel", false);
         }
 
@@ -105,7 +105,7 @@ namespace Chameleon.UI.ViewSettings
         {
             // Casting Checked to bool requires the checkbox to hold true or false. A null
             // (indeterminate) state would throw here.
-            _plugin.ViewSettingsHandler.OpenExcelOnLoad = (bool)((CheckBox)sender).Checked;
+            _plugin.PlugInSettingsHandler.OpenExcelOnLoad = (bool)((CheckBox)sender).Checked;
         }
 
     }

@@ -43,7 +43,7 @@ namespace Chameleon.UI.ViewSettings.Sections
         public ConduitSection()
         {
             // Must be set before InitializeComponents, which reads each control's starting value
-            // from ViewSettingsHandler.
+            // from the plug-in settings.
             _plugin = ChameleonPlugIn.Instance;
 
             m_caption = new LocalizeStringPair(nameof(ConduitSection), "Visualizations");
@@ -59,16 +59,16 @@ namespace Chameleon.UI.ViewSettings.Sections
         private void InitializeComponents()
         {
             _displayFloorsLabel = ChameleonRhino.UI.UIHelpers.GetLabel("Display floors");
-            _displayFloors = ChameleonRhino.UI.UIHelpers.GetCheckbox(_plugin.ViewSettingsHandler.DisplayFloors);
+            _displayFloors = ChameleonRhino.UI.UIHelpers.GetCheckbox(_plugin.PlugInSettingsHandler.DisplayFloors);
 
             _displayTreesLabel = ChameleonRhino.UI.UIHelpers.GetLabel("Display trees");
             _displayTrees = ChameleonRhino.UI.UIHelpers.GetCheckbox(_plugin.ViewSettingsHandler.DisplayTrees);
 
             _displayObjectInfoVisualisationLabel = ChameleonRhino.UI.UIHelpers.GetLabel("Display object info");
-            _displayObjectInfoVisualisation = ChameleonRhino.UI.UIHelpers.GetCheckbox(_plugin.ViewSettingsHandler.DisplayObjectInfo);
+            _displayObjectInfoVisualisation = ChameleonRhino.UI.UIHelpers.GetCheckbox(_plugin.PlugInSettingsHandler.DisplayObjectInfo);
 
             _displayErrorsLabel = ChameleonRhino.UI.UIHelpers.GetLabel("Display errors");
-            _displayErrors = ChameleonRhino.UI.UIHelpers.GetCheckbox(_plugin.ViewSettingsHandler.DisplayErrors);
+            _displayErrors = ChameleonRhino.UI.UIHelpers.GetCheckbox(_plugin.PlugInSettingsHandler.DisplayErrors);
 
             _floorOpacityLabel = ChameleonRhino.UI.UIHelpers.GetLabel("Visualization opacity");
             // The slider works in whole numbers from 0 to 100, and the (int) cast truncates. If
@@ -76,7 +76,7 @@ namespace Chameleon.UI.ViewSettings.Sections
             // 10, ..., 100. Values between ticks are allowed because SnapToTick is off.
             _floorOpacity = new Slider()
             {
-                Value = (int)_plugin.ViewSettingsHandler.FloorOpacity,
+                Value = (int)_plugin.PlugInSettingsHandler.FloorOpacity,
                 MinValue = 0,
                 MaxValue = 100,
                 SnapToTick = false,
@@ -120,12 +120,14 @@ namespace Chameleon.UI.ViewSettings.Sections
         /// </summary>
         private void _displayErrors_CheckedChanged(object sender, EventArgs e)
         {
-            _plugin.ViewSettingsHandler.DisplayErrors = (((CheckBox)sender).Checked.HasValue) ? (bool)((CheckBox)sender).Checked : true;
+            _plugin.PlugInSettingsHandler.DisplayErrors = (((CheckBox)sender).Checked.HasValue) ? (bool)((CheckBox)sender).Checked : true;
+            _plugin.Redraw(false);
         }
 
         private void _displayObjectInfoVisualisation_CheckedChanged(object sender, EventArgs e)
         {
-            _plugin.ViewSettingsHandler.DisplayObjectInfo = (((CheckBox)sender).Checked.HasValue) ? (bool)((CheckBox)sender).Checked : true;
+            _plugin.PlugInSettingsHandler.DisplayObjectInfo = (((CheckBox)sender).Checked.HasValue) ? (bool)((CheckBox)sender).Checked : true;
+            _plugin.Redraw(false);
         }
 
         private void _displayTrees_CheckedChanged(object sender, EventArgs e)
@@ -135,14 +137,16 @@ namespace Chameleon.UI.ViewSettings.Sections
 
         private void DisplayFloors_CheckedChanged(object sender, EventArgs e)
         {
-            _plugin.ViewSettingsHandler.DisplayFloors = (((CheckBox)sender).Checked.HasValue) ? (bool)((CheckBox)sender).Checked : true;
+            _plugin.PlugInSettingsHandler.DisplayFloors = (((CheckBox)sender).Checked.HasValue) ? (bool)((CheckBox)sender).Checked : true;
+            _plugin.Redraw(false);
         }
 
         private void _floorOpacity_ValueChanged(object sender, EventArgs e)
         {
             // Every ValueChanged writes the setting, so FloorOpacity always holds an integer from
             // 0 to 100 after a change.
-            _plugin.ViewSettingsHandler.FloorOpacity = ((Slider)sender).Value;
+            _plugin.PlugInSettingsHandler.FloorOpacity = ((Slider)sender).Value;
+            _plugin.Redraw(false);
         }
     }
 }
