@@ -59,7 +59,8 @@ namespace Chameleon
             ChameleonLayersHandler = new ChameleonLayersHandler();
             DocumentSettingsHandler = new DocumentSettingsHandler();
             ViewPanelsSelectionHandler = new ViewPanelsSelectionHandler();
-            WebAppClient = new WebAppClient.WebAppClient();
+            WebAppClient = new WebAppClient.WebAppClient(PlugInSettingsHandler.WebAppUrl);
+            WebAppClient.DownloadWebAppData();
             Exporter = new ChameleonExporter();
             Exporter.Enabled = PlugInSettingsHandler.ExcelExportEnabled;
             ObjectInfoConduit = new ObjectInfoConduit();

@@ -90,7 +90,7 @@ namespace Chameleon.MainCalculator
                     && this.SimpleCategories.All(sc => existing.SimpleCategories.Any(esc => esc.IsSame(sc)))
                     && this.ComposedCategories.All(cc => existing.ComposedCategories.Any(ecc => ecc.IsSame(cc)));
 
-                this.ProjectState = areSame ? ProjectState.SYNCHRONIZED : ProjectState.NOT_SYNCHRONIZED;
+                this.ProjectState = areSame ? ProjectState.IN_SYNC : ProjectState.OUT_OF_SYNC;
             }
 
         }

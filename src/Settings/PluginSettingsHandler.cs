@@ -26,6 +26,7 @@ namespace Chameleon.Settings
         private readonly string _lastDismissedVersion = "LastDismissedVersion";
         private readonly string _isFirstLoad = "IsFirstLoad";
         private readonly string _openDesignInitModal = "OpenDesignInitModal";
+        private readonly string _webAppUrl = "WebAppUrl";
 
 
         public Dictionary<string, bool> CollapsedSections;
@@ -112,6 +113,14 @@ namespace Chameleon.Settings
                 // The exporter's enabled state is kept in step with the saved flag, but only when
                 // the value is set through this property.
                 ChameleonPlugIn.Instance.Exporter.Enabled = value;
+            }
+        }
+
+        public string WebAppUrl
+        {
+            get
+            {
+                return ChameleonPlugIn.Instance.Settings.GetOrSetString(_webAppUrl, WebAppClient.WebAppClient.DefaultWebUrl);
             }
         }
 

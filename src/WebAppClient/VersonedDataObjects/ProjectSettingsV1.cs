@@ -1,13 +1,11 @@
-using Chameleon.Utilities.Extensions;
 using Rhino.Geometry;
-using SimpleJSON;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Chameleon.WebAppClient.VersonedDataObjects
 {
-  public class ProjectSettings
+  public class ProjectSettingsV1
   {
     public Guid? SectorsLayerId { get; set; }
     public Dictionary<Guid, double?> MetricsGoalSetting { get; set; }
@@ -36,20 +34,11 @@ namespace Chameleon.WebAppClient.VersonedDataObjects
     public Dictionary<Guid, Guid> LayerCategoryAssignment => _layerCategoryAssignment;
 
 
-    public ProjectSettings()
+    public ProjectSettingsV1()
     {
       MetricsGoalSetting = new Dictionary<Guid, double?>();
       CategoryLayerAssignment = new Dictionary<Guid, Guid>();
       MetricsHiddenSetting = new Dictionary<Guid, bool>();
-    }
-
-    public ProjectSettings(ProjectSettingsV1 v1)
-    {
-      SectorsLayerId = v1.SectorsLayerId;
-      // The v1 dictionary is assigned directly, while goal and hidden settings are copied.
-      CategoryLayerAssignment = v1.CategoryLayerAssignment;
-      MetricsGoalSetting = v1.MetricsGoalSetting.ToDictionary(o => o.Key, o=> o.Value);
-      MetricsHiddenSetting = v1.MetricsHiddenSetting.ToDictionary(o => o.Key, o => o.Value);
     }
   }
 
