@@ -5,10 +5,12 @@ using Chameleon.DataObjects;
 using Chameleon.DataObjects.ConduitDataObjects;
 using Chameleon.MainCalculator;
 using Chameleon.Settings;
+using Chameleon.UI.Panels;
 using Rhino;
 using Rhino.Collections;
 using Rhino.FileIO;
 using Rhino.PlugIns;
+using Rhino.UI;
 
 namespace Chameleon
 {
@@ -73,6 +75,12 @@ namespace Chameleon
                 ClearDocumentState();
                 DocumentSettingsHandler.CurrentProject = null;
             };
+
+            Panels.RegisterPanel(this, typeof(ChameleonSettingsPanel), "Chameleon", Properties.Resources.logo);
+            Panels.RegisterPanel(this, typeof(MetricsPanel), "Chameleon metrics", Properties.Resources.stats);
+            Panels.RegisterPanel(this, typeof(AreaDistributionPanel), "Chameleon area distribution", Properties.Resources.areaDistribution);
+            Panels.RegisterPanel(this, typeof(ObjectCalculationsPanel), "Chameleon object calculations", Properties.Resources.objectInfo);
+            Panels.RegisterPanel(this, typeof(ChameleonPanel), "Chameleon tools", Properties.Resources.chameleon_logo);
 
             SetLicense(GetLicense());
             return LoadReturnCode.Success;

@@ -30,11 +30,13 @@ public class ChangeSectorNameModal : Dialog {
             Text = "Set name"
         };
 
-        // Writes the name to the object first and then to the handler, so the two stay in step.
+        // Writes the name to the object first and then to the cached sector result, so the two stay in step.
         // The text is applied as typed, including an empty name.
         setButton.Click += (sender, e) => {
             obj.SetChameleonName(textBox.Text);
-            ChameleonHandler.Instance.RenameSector(obj.Id, textBox.Text);
+            var sector = ChameleonPlugIn.Instance.GetCurrentSectorCalculation(obj.Id);
+            if (sector != null) sector.Name = textBox.Text;
+            ChameleonPlugIn.Instance.SetCurrentAnalysis(ChameleonPlugIn.Instance.CurrentAnalysisResult);
             Close();
         };
 
