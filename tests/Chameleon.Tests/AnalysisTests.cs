@@ -1,10 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Rhino;
+using Rhino.DocObjects;
 using Xunit;
 
 namespace Chameleon.Tests
 {
     public class AnalysisTests
     {
+        static ChameleonPlugIn PlugIn => Host.PlugIn;
+
+        // "Parking" names both the function's group layer and the category layer below it: the category's is the last.
+        static int ParkingLayer(RhinoDoc doc) => doc.Layers.Last(l => l.Name == "Parking").Index;
+
+        static Guid AddParking(RhinoDoc doc, double x, double y, double width, double depth) =>
+            doc.Objects.Add(Host.Rectangle(x, y, width, depth), new ObjectAttributes { LayerIndex = ParkingLayer(doc) });
+
+        static double Calculation(Guid id, string identifier) =>
+            PlugIn.GetCurrentObjectCalculation(id).CategoryResults.SelectMany(c => c.Calculations).Single(c => c.Expression.Identifier == identifier).Result;
+
+        // Serves an edited copy of the web app data while the action runs.
+        static void WithData(Func<string, string> edit, Action action)
+        {
+            var original = File.ReadAllText(Host.DataFile);
+            try
+            {
+                File.WriteAllText(Host.DataFile, edit(original));
+                PlugIn.WebAppClient.DownloadWebAppData();
+                action();
+            }
+            finally
+            {
+                File.WriteAllText(Host.DataFile, original);
+                PlugIn.WebAppClient.DownloadWebAppData();
+            }
+        }
+
         [Fact]
         public void ABuildingOfASimpleCategoryIsSlicedIntoFloorsAndItsFunctionCalculated()
         {
@@ -12,10 +45,167 @@ namespace Chameleon.Tests
             var id = doc.AddBox("Housing", 0, 0, 10, 20, 9);
             Host.Idle();
 
-            var result = Host.PlugIn.GetCurrentObjectCalculation(id);
+            var result = PlugIn.GetCurrentObjectCalculation(id);
             var housing = result.CategoryResults.Single();
             Assert.Equal(600, housing.Area, 6);
             Assert.Equal(7.5, housing.Calculations.Single(c => c.Expression.Identifier == "dwellings").Result, 6);
+        }
+
+        [Fact]
+        public void AnAreaOfAnAreaCategoryGetsItsAreaAndFunction()
+        {
+            var doc = Host.NewProjectDocument();
+            var id = AddParking(doc, 0, 0, 10, 20);
+            Host.Idle();
+
+            Assert.Equal(200, PlugIn.GetCurrentObjectCalculation(id).CategoryResults.Single().Area, 6);
+            Assert.Equal(8, Calculation(id, "spaces"), 6);
+        }
+
+        [Fact]
+        public void ABuildingOfAComposedCategoryIsSlicedIntoFloorsOfItsCategories()
+        {
+            var doc = Host.NewProjectDocument();
+            var id = doc.AddBox("Mixed-use block", 0, 0, 10, 10, 4.5 + 3 * 3);
+            Host.Idle();
+
+            var areas = PlugIn.GetCurrentObjectCalculation(id).CategoryResults.ToDictionary(c => c.Category.Name, c => c.Area);
+            Assert.Equal(100, areas["Shops and offices"], 6);
+            Assert.Equal(300, areas["Housing"], 6);
+            Assert.Equal(4, Calculation(id, "jobs"), 6);
+        }
+
+        [Fact]
+        public void AnObjectInsideASectorCurveGetsTheSectorAndOneOutsideNone()
+        {
+            var doc = Host.NewProjectDocument();
+            var sector = doc.AddArea("Sectors", 0, 0, 100, 100);
+            var inside = doc.AddBox("Housing", 10, 10, 10, 20, 9);
+            var outside = doc.AddBox("Housing", 200, 200, 10, 20, 9);
+            Host.Idle();
+
+            Assert.Equal(sector, PlugIn.GetCurrentObjectCalculation(inside).SectorId);
+            Assert.Equal(Guid.Empty, PlugIn.GetCurrentObjectCalculation(outside).SectorId);
+            var results = PlugIn.CurrentAnalysisResult;
+            Assert.Equal(10000, results.GetSectorResults(sector).SectorsArea, 6);
+            Assert.Equal(1, results.GetSectorResults(sector).ObjectsCount);
+            Assert.Equal(1, results.GetSectorResults(Guid.Empty).ObjectsCount);
+        }
+
+        [Fact]
+        public void MetricsAreCalculatedAgainstConstantAndCalculatedGoals()
+        {
+            var doc = Host.NewProjectDocument();
+            var sector = doc.AddArea("Sectors", 0, 0, 100, 100);
+            doc.AddBox("Housing", 10, 10, 10, 20, 9);
+            AddParking(doc, 50, 50, 10, 20);
+            Host.Idle();
+
+            var metrics = PlugIn.CurrentAnalysisResult.MetricsResults.ToDictionary(m => m.Metric.Name);
+            var fsi = metrics["Floor space index"];
+            Assert.Equal((0.06, (double?)2.5), (fsi.TotalResult, fsi.TotalGoal));
+            Assert.Equal((sector, 0.06, (double?)2.5), fsi.SectorResults.Single());
+            // Goal: RESIDENTIAL.dwellings + COMMERCIAL.jobs / 4, no commercial floor area here.
+            Assert.Equal((8, (double?)7.5), (metrics["Parking spaces"].TotalResult, metrics["Parking spaces"].TotalGoal));
+        }
+
+        [Fact]
+        public void AMetricWithADecimalLiteralIsCalculated()
+        {
+            WithData(d => d.Replace("\"PARKING.spaces\"", "\"PARKING.spaces * 0.5\""), () =>
+            {
+                var doc = Host.NewProjectDocument();
+                AddParking(doc, 0, 0, 10, 20);
+                Host.Idle();
+
+                Assert.Equal(4, PlugIn.CurrentAnalysisResult.MetricsResults.Single(m => m.Metric.Name == "Parking spaces").TotalResult, 6);
+            });
+        }
+
+        [Fact]
+        public void DownloadingWebAppDataShowsEditsAndKeepsTheListsOnFailure()
+        {
+            var client = PlugIn.WebAppClient;
+            WithData(d => d.Replace("Sample district", "Edited district"), () =>
+            {
+                Assert.True(client.DataDownloaded);
+                Assert.Equal("Edited district", client.Projects.Single().Name);
+
+                File.WriteAllText(Host.DataFile, "{ not json");
+                client.DownloadWebAppData();
+                Assert.False(client.DataDownloaded);
+                Assert.NotNull(client.DataDownloadError);
+                Assert.Equal("Edited district", client.Projects.Single().Name);
+            });
+        }
+
+        [Fact]
+        public void WithoutALicenceIdlePublishesNoAnalysis()
+        {
+            var doc = Host.NewProjectDocument();
+            var before = PlugIn.CurrentAnalysisResult;
+            Host.License(false);
+            try
+            {
+                var id = doc.AddBox("Housing", 0, 0, 10, 20, 9);
+                Host.Idle();
+                Assert.Same(before, PlugIn.CurrentAnalysisResult);
+                Assert.Null(PlugIn.GetCurrentObjectCalculation(id));
+            }
+            finally { Host.License(true); }
+        }
+
+        [Theory]
+        [InlineData(0.0, double.NaN, true)]
+        [InlineData(null, 600 / 75.0, false)]
+        public void AFunctionCalculationTakesTheDefaultForAMissingValueAndGivesNaNWithItsMessageOnError(double? flatSize, double expected, bool error)
+        {
+            var residential = PlugIn.WebAppClient.ObjectFunctions.Single(f => f.Identifier == "RESIDENTIAL");
+            var dwellings = residential.Calculate(new Dictionary<string, double?> { ["flat_size"] = flatSize }, 600)[0];
+            Assert.Equal(expected, dwellings.Result, 6);
+            Assert.Equal(error, dwellings.ErrorMessage != null);
+        }
+
+        [Fact]
+        public void UncategorizedObjectsAreNotCountedAndInvalidGeometryGivesErrors()
+        {
+            var doc = Host.NewProjectDocument();
+            var uncategorized = doc.AddBox("Buildings", 0, 0, 10, 20, 9);
+            var flat = doc.AddArea("Housing", 0, 0, 10, 20);
+            var sector = doc.AddBox("Sectors", 0, 0, 10, 20, 9);
+            Host.Idle();
+
+            Assert.Null(PlugIn.GetCurrentObjectCalculation(uncategorized));
+            Assert.StartsWith("Invalid object for building category", PlugIn.GetCurrentObjectCalculation(flat).Error);
+            Assert.Equal("Sector must be planar curve", PlugIn.GetCurrentSectorCalculation(sector).Error);
+            var total = PlugIn.CurrentAnalysisResult.GetTotalResults();
+            Assert.Equal((1, 1, 1.0), (total.ObjectsCount, total.InvalidObjectsCount, total.InvalidSectorsCount));
+        }
+
+        [Fact]
+        public void ASectorCurveMovedToACategoryLayerIsCalculatedAsAnObject()
+        {
+            var doc = Host.NewProjectDocument();
+            var id = doc.AddArea("Sectors", 0, 0, 10, 20);
+            Host.Idle();
+            doc.Objects.ModifyAttributes(id, new ObjectAttributes { LayerIndex = ParkingLayer(doc) }, true);
+            Host.Idle();
+
+            Assert.Null(PlugIn.GetCurrentSectorCalculation(id));
+            Assert.Equal(8, Calculation(id, "spaces"), 6);
+        }
+
+        [Fact]
+        public void SectorsOfAClosedDocumentAreNotCarriedIntoTheNext()
+        {
+            Host.NewProjectDocument().AddArea("Sectors", 0, 0, 100, 100);
+            Host.Idle();
+            RhinoDoc.ActiveDoc.Close();
+
+            var doc = Host.NewProjectDocument();
+            var id = doc.AddBox("Housing", 10, 10, 10, 20, 9);
+            Host.Idle();
+            Assert.Equal(Guid.Empty, PlugIn.GetCurrentObjectCalculation(id).SectorId);
         }
     }
 }
