@@ -165,8 +165,8 @@ namespace Chameleon.MainCalculator
         /// </summary>
         public static string EncodeMetricExpression(string expression)
         {
-            //dot symbol can not be used as variable in Expression class so want replace with something else
-            return expression.Replace(".", Constants.EXPRESSION_DOT_EQUIVALENT).ToLower();
+            //dot symbol can not be used as variable in Expression class so want replace with something else (decimal points stay)
+            return System.Text.RegularExpressions.Regex.Replace(expression, @"(?<=[A-Za-z_]\w*)\.(?=[A-Za-z_])", Constants.EXPRESSION_DOT_EQUIVALENT).ToLower();
         }
 
         public static string GetEncodedMetricExpression(string functionIdentifier, string calculationIdentifier)
