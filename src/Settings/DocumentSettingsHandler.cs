@@ -46,8 +46,6 @@ namespace Chameleon.Settings
         }
         else
         {
-          CurrentProjectMetrics = ChameleonPlugIn.Instance.WebAppClient.Metrics.Where(o => o.AccountId == value.Account.Id).ToList();
-
           // Revert settings if the project Id is the same, otherwise override
           // The exception would be if user switches from one organization into another, we want to carry over some settings
           if ((_project?.Id) != value.Id)
@@ -60,6 +58,8 @@ namespace Chameleon.Settings
               _projectSettings.MetricsHiddenSetting = projectSettings.MetricsHiddenSetting;
             }
           }
+          // After the settings are replaced, so the metrics' default goals land in the new ones.
+          CurrentProjectMetrics = ChameleonPlugIn.Instance.WebAppClient.Metrics.Where(o => o.AccountId == value.Account.Id).ToList();
         }
         _project = value;
       }
