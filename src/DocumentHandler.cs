@@ -252,7 +252,7 @@ namespace Chameleon
         /// <summary>
         /// Runs after CalculateSectors. Any sector still flagged was not among the current sector
         /// objects, meaning it was deleted or moved off the sectors layer, so its result is
-        /// dropped.
+        /// dropped; its flag stays, so CalculateObjects evaluates a moved one as a model object.
         /// </summary>
         private bool CleanSectorsCalculations()
         {
@@ -262,7 +262,6 @@ namespace Chameleon
             foreach (SectorCalculationResult dirtySector in dirtySectors)
             {
                 ChameleonPlugIn.Instance.CurrentSectorCalculations.Remove(dirtySector.RhinoObjectId);
-                _isDirty[dirtySector.RhinoObjectId] = false;
             }
 
             return dirtySectors.Any();
