@@ -39,8 +39,6 @@ namespace Chameleon
                 return;
 
             // Wrap must be set before Draw, since the rectangle can run past the texture's edge.
-            game.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            game.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
             Vector2 drawLocation = new Vector2(bounds.X - cameraOffset.X, bounds.Y - cameraOffset.Y);
             // The source rectangle is the area's own size, not the texture's; with wrap addressing
             // a texture smaller than the area repeats to fill it.

@@ -111,7 +111,7 @@ namespace Chameleon
                         detectionRect.X - (int)game.CameraOffset.X,
                         detectionRect.Y - (int)game.CameraOffset.Y,
                         detectionRect.Width, detectionRect.Height),
-                    new Color(255, 0, 0, 50)
+                    new Color(50, 0, 0, 50)
                 );
             }
 

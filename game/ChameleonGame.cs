@@ -715,7 +715,7 @@ namespace Chameleon
             transitionTimer = 0f;
             // The state here picks what to load: Win goes to nextLevel, Lose repeats currentLevel,
             // TheEnd goes back to the title with level1.
-            if (state == GameState.Win)
+            if (state == GameState.Win && nextLevel != null)
             {
                 LoadLevel(nextLevel);
             }

@@ -148,7 +148,7 @@ namespace Chameleon
                     else
                     {
                         // only stop if he's on the ground
-                        if (state == STATE.standing)
+                        if (state == PSTATE.ground)
                             vel *= 0;
 
                         direction = Direction.right;
@@ -162,7 +162,7 @@ namespace Chameleon
                     else
                     {
                         // only stop if he's on the ground
-                        if (state == STATE.standing)
+                        if (state == PSTATE.ground)
                             vel *= 0;
 
                         direction = Direction.left;

@@ -41,7 +41,7 @@ namespace Chameleon
 
         public override void Draw(GameTime gameTime)
         {
-            if (currentPattern != null)
+            if (currentPattern != null && tex != null)
             {
                 // Texture slot 1 feeds the pattern to the shader; slot 0 stays the sprite frame.
                 game.GraphicsDevice.Textures[1] = currentPattern;

@@ -35,8 +35,6 @@ namespace Chameleon.Physics
 
             // Wrap addressing lets the source rectangle larger than the texture tile it across the
             // whole rect.
-            game.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            game.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
 
             Vector2 position = new Vector2(rect.X - cameraOffset.X, rect.Y - cameraOffset.Y);
             
@@ -66,11 +64,11 @@ namespace Chameleon.Physics
                 if (Math.Abs(xOverlap) < Math.Abs(yOverlap))
                 {
                     offset.X += xOverlap;
-                    p.collide(this, (dx > 0) ? Person.CollisionDirection.leftCollision : Person.CollisionDirection.rightCollision, offset);
+                    p.collide(this, (dx > 0) ? Person.CollisionDirection.Left : Person.CollisionDirection.Right, offset);
                 }
                 else
                 {
-                    p.collide(this, (dy > 0) ? Person.CollisionDirection.ceilingCollision : Person.CollisionDirection.floorCollision, offset);
+                    p.collide(this, (dy > 0) ? Person.CollisionDirection.Up : Person.CollisionDirection.Down, offset);
                 }
 
                 return true;
