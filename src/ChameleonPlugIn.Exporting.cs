@@ -98,6 +98,7 @@ namespace Chameleon
             RhinoDoc.BeginSaveDocument += RhinoDoc_BeginSaveDocument;
             RhinoDoc.EndSaveDocument += RhinoDoc_EndSaveDocument;
             RhinoDoc.EndOpenDocument += RhinoDoc_EndOpenDocument;
+            RhinoDoc.NewDocument += RhinoDoc_NewDocument;
 
 
             ChameleonPlugIn.Instance.AnalysisCalculated += ExportCurrentAnalysis;
@@ -126,6 +127,15 @@ namespace Chameleon
              // Merged files (handled above) keep the workbook of the document already open.
              _currentFileName = e.FileName;
 
+            _currentRhinoDoc = e.Document;
+
+            if (ChameleonPlugIn.Instance.PlugInSettingsHandler.ExcelExportEnabled)
+                InitExcelWorkbook();
+        }
+
+        // A new document has no file yet; otherwise it is taken over as an opened one is.
+        private void RhinoDoc_NewDocument(object sender, Rhino.DocumentEventArgs e) {
+            _currentFileName = null;
             _currentRhinoDoc = e.Document;
 
             if (ChameleonPlugIn.Instance.PlugInSettingsHandler.ExcelExportEnabled)

@@ -24,8 +24,7 @@ namespace Chameleon.Export
         {
             SectionName = sectionName;
             ObjectsCount = categoryResults.ObjectsCount;
-            // SectorsArea is filled from SectorsCount.
-            SectorsArea = categoryResults.SectorsCount;
+            SectorsArea = categoryResults.SectorsArea;
             IteratorItems = iteratorItems;
         }
 

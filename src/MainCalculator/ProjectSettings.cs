@@ -54,16 +54,15 @@ namespace Chameleon.MainCalculator
         }
 
         /// <summary>
-        /// The id is stored even when no version matches it; in that case the current version stays
-        /// as it was, and CurrentDesignVersionId no longer agrees with SelectedVersion.
+        /// An id that matches no version changes nothing.
         /// </summary>
         public void SetVersion(Guid versionId)
         {
-            CurrentDesignVersionId = versionId;
             var version = _versions.Find(o => o.Id == versionId);
             if (version != null)
             {
                 _currentVersion = version;
+                CurrentDesignVersionId = versionId;
             }
         }
 
@@ -174,13 +173,12 @@ namespace Chameleon.MainCalculator
 
         /// <summary>
         /// Takes over the other instance's list and current version by reference without copying
-        /// them, and CurrentDesignVersionId is not updated. This is meant to go with
-        /// DeepCopyVersions for restoring a snapshot.
+        /// them. This is meant to go with DeepCopyVersions for restoring a snapshot.
         /// </summary>
         public void RestoreVersions(ProjectSettings projectSettings)
         {
             _versions = projectSettings.Versions;
-            _currentVersion = projectSettings.SelectedVersion;
+            SetVersion(projectSettings.SelectedVersion.Id);
         }
 
         public ProjectSettings DeepCopyVersions()
