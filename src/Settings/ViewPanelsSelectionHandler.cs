@@ -31,6 +31,7 @@ namespace Chameleon.Settings
     private void RhinoDoc_BeginOpenDocument(object sender, DocumentOpenEventArgs e)
     {
       IsViewLocked = false;
+      SubscribeToSelectEvents();
       SelectedSectors.Clear();
       SelectedOtherObjects.Clear();
     }
@@ -86,6 +87,7 @@ namespace Chameleon.Settings
 
     private void SubscribeToSelectEvents()
     {
+      UnsubscribeFromSelectEvents();
       RhinoDoc.SelectObjects += RhinoDoc_SelectionChanged;
       RhinoDoc.DeselectObjects += RhinoDoc_SelectionChanged;
       RhinoDoc.DeselectAllObjects += RhinoDoc_DeselectAllObjects;

@@ -280,12 +280,14 @@ namespace Chameleon.Tests
             doc = RhinoDoc.Open(file);
             var v = View(Open<AreaDistributionPanel>(doc));
             Assert.False((bool)Loaded(HeadlessPlatform.Html(v))["IsViewLocked"]);
-            Select(doc, doc.AddBox("Housing", 0, 0, 10, 10, 3));
+            var boxes = new[] { doc.AddBox("Housing", 0, 0, 10, 10, 3), doc.AddBox("Housing", 20, 0, 10, 10, 3) };
+            Host.Idle();
+            Select(doc, boxes[0]);
             Assert.Equal("OBJECTS", (string)State(v)["ResultType"]);
 
             Act(v, "lockView/false");
             var updates = HeadlessPlatform.Scripts(v).Count();
-            Select(doc, doc.AddBox("Housing", 20, 0, 10, 10, 3));
+            Select(doc, boxes[1]);
             Assert.Equal(2, (int)State(v)["NumberOfSelectedObjects"]);
             Assert.Equal(updates + 1, HeadlessPlatform.Scripts(v).Count());
         }
