@@ -183,12 +183,11 @@ namespace Chameleon.UI.Panels.Abstraction
             {
                 log.Info($"{_htmlView} panel content updated");
 
-                // The state is embedded inside single quotes in the script, so it must not contain
-                // an unescaped single quote.
+                // The state is passed as a JSON string literal, so quotes and escapes in names survive.
                 string state = GetState();
                 
                 // Call the Javascript function in the web page
-                var executeScript = panelWebView.ExecuteScript($"return document.updateContent('{state}');");
+                var executeScript = panelWebView.ExecuteScript($"return document.updateContent({Newtonsoft.Json.JsonConvert.SerializeObject(state)});");
             }
             else
             {
