@@ -176,7 +176,7 @@ namespace Chameleon.Tests
         }
 
         [Fact]
-        public void SettingsPanelSyncsSelectsALayerAndDismissesTheUpdate()
+        public void SettingsPanelSyncsSelectsALayerDismissesTheUpdateAndKeepsCollapsedSections()
         {
             var doc = Host.NewProjectDocument();
             var v = View(Open<ChameleonSettingsPanel>(doc));
@@ -197,6 +197,11 @@ namespace Chameleon.Tests
 
             Act(v, "dismissCurrentVersion");
             Assert.Equal("1.0.0.0", (string)State(v)["lastDismissedVersion"]);
+
+            Act(v, "persistCollapsed/layers/true");
+            Assert.Contains("col = {\"layers\":true}", HeadlessPlatform.Html(View(Open<MetricsPanel>(doc))));
+            Act(v, "persistCollapsed/layers/false");
+            Assert.Empty(Host.PlugIn.PlugInSettingsHandler.CollapsedSections);
         }
 
         [Fact]
@@ -301,14 +306,13 @@ namespace Chameleon.Tests
             var layer = doc.Layer("Parking");
             var shp = Shapefile(shapeType);
             var panel = Open<ChameleonPanel>(doc);
-            Assert.DoesNotContain(panel.Children.OfType<Label>(), l => l.Text.StartsWith("No valid licence") && l.Parent.Visible);
+            Assert.False(panel.Children.OfType<Label>().Single(l => l.Text.StartsWith("No valid licence")).Parent.Visible);
             var done = new ManualResetEventSlim();
             string message = null;
             HeadlessPlatform.OnMessageBox = (text, caption, buttons, type) => { message = text; done.Set(); return DialogResult.Ok; };
             HeadlessPlatform.OnShowModal = d =>
             {
-                var drop = d.Children.OfType<DropDown>().Single();
-                drop.SelectedValue = layer;
+                d.Children.OfType<DropDown>().Single().SelectedValue = layer;
                 d.Children.OfType<FilePicker>().Single().FilePath = shp;
                 d.Children.OfType<Button>().Single(b => b.Text == "Import GIS").PerformClick();
                 Assert.True(done.Wait(10000));
