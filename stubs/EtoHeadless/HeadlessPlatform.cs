@@ -38,7 +38,9 @@ namespace Eto.Headless
             var e = new WebViewLoadingEventArgs(new Uri(uri), true);
             var bag = (Bag)view.Handler;
             bag.Raise("OnDocumentLoading", e);
-            if (!e.Cancel) bag.Load(null, e.Uri);
+            // As the browsers do, a cancelled navigation still ends with DocumentLoaded of the page that stays.
+            if (e.Cancel) bag.Raise("OnDocumentLoaded", new WebViewLoadedEventArgs(view.Url));
+            else bag.Load(null, e.Uri);
             return !e.Cancel;
         }
 

@@ -44,16 +44,8 @@ namespace Chameleon.Tests
 
         static WebView View(Control panel) => ((Panel)panel).Children.OfType<WebView>().Single();
 
-        // A click in the page; the browser raises DocumentLoaded after the cancelled navigation.
-        static void Act(WebView v, string action)
-        {
-            bool loaded = false;
-            EventHandler<WebViewLoadedEventArgs> h = (s, e) => loaded = true;
-            v.DocumentLoaded += h;
-            HeadlessPlatform.Navigate(v, "action:" + action);
-            v.DocumentLoaded -= h;
-            if (!loaded) v.LoadHtml(HeadlessPlatform.Html(v));
-        }
+        // A click in the page.
+        static void Act(WebView v, string action) => HeadlessPlatform.Navigate(v, "action:" + action);
 
         // The state the page was loaded with.
         static JObject Loaded(string html) =>
