@@ -320,6 +320,19 @@ namespace Chameleon.Tests
             Assert.Equal(0, box.Center.X, 6);
         }
 
+        [Fact]
+        public void ChameleonPanelOpensTheAnalysisAndCalculationPanels()
+        {
+            var doc = Host.NewProjectDocument();
+            var panel = Open<ChameleonPanel>(doc);
+            foreach (var text in new[] { "Open Project Analysis", "Open Object Calculations" })
+                panel.Children.OfType<Button>().Single(b => b.Text == text).PerformClick();
+
+            Assert.Single(Panels.GetPanels<MetricsPanel>(doc));
+            Assert.Single(Panels.GetPanels<AreaDistributionPanel>(doc));
+            Assert.Single(Panels.GetPanels<ObjectCalculationsPanel>(doc));
+        }
+
         // A one-feature shapefile in WGS 84 near 13.4 E 52.5 N: a point, or a polygon 0.001 degrees square; field name = "f1".
         static string Shapefile(int type)
         {
