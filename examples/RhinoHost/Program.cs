@@ -37,6 +37,8 @@ static class Program
         SynchronizationContext.SetSynchronizationContext(Ui);
         new Eto.Forms.Application(new HeadlessPlatform());
         HeadlessPlatform.OnShowModal = ShowModal;
+        // A panel's state update (also those the plug-in pushes later, on selection) rewrites its page.
+        HeadlessPlatform.OnExecuteScript = (view, script) => { if (view.Parents.LastOrDefault() is Container page) WritePage(page); return null; };
         HeadlessPlatform.OnMessageBox = (text, caption, buttons, type) => { Console.WriteLine($"[{type}] {text}"); return DialogResult.Ok; };
         var plugIn = PlugIn.LoadPlugIn(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Chameleon.dll"));
         if (plugIn == null) return 1;
@@ -45,8 +47,7 @@ static class Program
         s_path = args.Length > 0 ? Path.GetFullPath(args[0]) : null;
         s_pages = Directory.CreateDirectory(args.Length > 1 ? args[1] : "pages").FullName;
         foreach (var page in Directory.GetFiles(s_pages, "*.html")) File.Delete(page);
-        if (s_path != null && File.Exists(s_path)) RhinoDoc.Open(s_path);
-        else RhinoDoc.Create();
+        if (s_path != null && File.Exists(s_path)) RhinoDoc.Open(s_path); else RhinoDoc.Create();
         RhinoApp.CommandLineInput = Console.In;
         Idle();
         ReadLines(() => false);
@@ -58,13 +59,12 @@ static class Program
     {
         while (!s_quit && !done())
         {
-            string line = Console.ReadLine();
+            string line = Console.ReadLine()?.Trim();
             if (line == null) s_quit = true;
-            else if (line.Trim().Length > 0)
+            else if (line.Length > 0)
             {
                 if (Console.IsInputRedirected) Console.WriteLine("> " + line);
-                try { Run(line.Trim()); }
-                catch (Exception e) { Console.WriteLine("! " + e.Message); }
+                try { Run(line); } catch (Exception e) { Console.WriteLine("! " + e.Message); }
                 Idle();
             }
         }
@@ -76,12 +76,13 @@ static class Program
         bool closed = false;
         dialog.Closed += (s, e) => closed = true;
         Dialogs.Push(dialog);
-        Console.WriteLine($"({dialog.Title}: {Path.Combine(s_pages, dialog.GetType().Name + ".html")})");
+        string page = Path.Combine(s_pages, dialog.GetType().Name + ".html");
+        Console.WriteLine($"({dialog.Title}: {page})");
         WritePages();
         ReadLines(() => closed);
         if (!closed) dialog.Close();
         Dialogs.Pop();
-        File.Delete(Path.Combine(s_pages, dialog.GetType().Name + ".html"));
+        File.Delete(page);
     }
 
     // Rhino goes idle after a line: Idle, then the UI work it left runs, then the panels are shown as they are now.
@@ -155,18 +156,21 @@ static class Program
         else if (Doc.SaveAs(path)) Console.WriteLine("Saved " + path);
     }
 
-    // A web page as loaded, with its last state update run after it; an Eto panel or dialog as a list of its visible controls.
     static void WritePages()
     {
         File.WriteAllLines(Path.Combine(s_pages, "viewport.txt"), (Doc.Views.Pipeline?.Calls ?? new List<(string, object[])>()).Select(c => c.Name + " " + string.Join(" ", c.Args)));
-        foreach (var c in Rhino.UI.Panels.GetPanels<Container>(Doc).Concat(Dialogs))
-        {
-            var view = c.Children.OfType<WebView>().FirstOrDefault();
-            var update = view == null ? null : HeadlessPlatform.Scripts(view).LastOrDefault();
+        foreach (var c in Rhino.UI.Panels.GetPanels<Container>(Doc).Concat(Dialogs)) WritePage(c);
+    }
+
+    // A web page as loaded, with its last state update run after it; an Eto panel or dialog as a list of its visible controls.
+    static void WritePage(Container c)
+    {
+        var view = c.Children.OfType<WebView>().FirstOrDefault();
+        var update = view == null ? null : HeadlessPlatform.Scripts(view).LastOrDefault();
+        lock (Dialogs)
             File.WriteAllText(Path.Combine(s_pages, c.GetType().Name + ".html"), view != null
                 ? HeadlessPlatform.Html(view) + (update == null ? "" : "<script>(function () { " + update + " })();</script>")
                 : "<pre>" + WebUtility.HtmlEncode(string.Join("\n", Describe(c)).Replace("\n\t", "  ")) + "</pre>");
-        }
     }
 
     static IEnumerable<string> Describe(Control c)
