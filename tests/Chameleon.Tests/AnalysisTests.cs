@@ -12,12 +12,6 @@ namespace Chameleon.Tests
     {
         static ChameleonPlugIn PlugIn => Host.PlugIn;
 
-        // "Parking" names both the function's group layer and the category layer below it: the category's is the last.
-        static int ParkingLayer(RhinoDoc doc) => doc.Layers.Last(l => l.Name == "Parking").Index;
-
-        static Guid AddParking(RhinoDoc doc, double x, double y, double width, double depth) =>
-            doc.Objects.Add(Host.Rectangle(x, y, width, depth), new ObjectAttributes { LayerIndex = ParkingLayer(doc) });
-
         static double Calculation(Guid id, string identifier) =>
             PlugIn.GetCurrentObjectCalculation(id).CategoryResults.SelectMany(c => c.Calculations).Single(c => c.Expression.Identifier == identifier).Result;
 
@@ -55,7 +49,7 @@ namespace Chameleon.Tests
         public void AnAreaOfAnAreaCategoryGetsItsAreaAndFunction()
         {
             var doc = Host.NewProjectDocument();
-            var id = AddParking(doc, 0, 0, 10, 20);
+            var id = doc.AddArea("Parking", 0, 0, 10, 20);
             Host.Idle();
 
             Assert.Equal(200, PlugIn.GetCurrentObjectCalculation(id).CategoryResults.Single().Area, 6);
@@ -98,7 +92,7 @@ namespace Chameleon.Tests
             var doc = Host.NewProjectDocument();
             var sector = doc.AddArea("Sectors", 0, 0, 100, 100);
             doc.AddBox("Housing", 10, 10, 10, 20, 9);
-            AddParking(doc, 50, 50, 10, 20);
+            doc.AddArea("Parking", 50, 50, 10, 20);
             Host.Idle();
 
             var metrics = PlugIn.CurrentAnalysisResult.MetricsResults.ToDictionary(m => m.Metric.Name);
@@ -115,7 +109,7 @@ namespace Chameleon.Tests
             WithData(d => d.Replace("\"PARKING.spaces\"", "\"PARKING.spaces * 0.5\""), () =>
             {
                 var doc = Host.NewProjectDocument();
-                AddParking(doc, 0, 0, 10, 20);
+                doc.AddArea("Parking", 0, 0, 10, 20);
                 Host.Idle();
 
                 Assert.Equal(4, PlugIn.CurrentAnalysisResult.MetricsResults.Single(m => m.Metric.Name == "Parking spaces").TotalResult, 6);
@@ -188,7 +182,7 @@ namespace Chameleon.Tests
             var doc = Host.NewProjectDocument();
             var id = doc.AddArea("Sectors", 0, 0, 10, 20);
             Host.Idle();
-            doc.Objects.ModifyAttributes(id, new ObjectAttributes { LayerIndex = ParkingLayer(doc) }, true);
+            doc.Objects.ModifyAttributes(id, new ObjectAttributes { LayerIndex = doc.Layer("Parking").Index }, true);
             Host.Idle();
 
             Assert.Null(PlugIn.GetCurrentSectorCalculation(id));

@@ -182,7 +182,7 @@ namespace Chameleon.Tests
             Assert.Equal(housing.Id, doc.Layers.CurrentLayer.Id);
             Assert.Equal(housing.Id, (Guid)State(v)["selectedLayerId"]);
 
-            doc.Layers.Delete(doc.Layer("Parking"), true);
+            Host.PlugIn.DocumentSettingsHandler.ProjectSettings.CategoryLayerAssignment = new Dictionary<Guid, Guid>();
             Act(v, "initializeLayers");
             var parking = State(v)["selectedProject"]["SimpleCategories"].Single(c => (string)c["Name"] == "Parking");
             Assert.Equal("Parking", doc.Layers.FindId((Guid)parking["SelectedLayerId"]).Name);
