@@ -56,6 +56,8 @@ namespace Chameleon
 
         protected override LoadReturnCode OnLoad(ref string errorMessage)
         {
+            // The plug-in's loggers write to the console.
+            log4net.Config.BasicConfigurator.Configure(log4net.LogManager.GetRepository(typeof(ChameleonPlugIn).Assembly));
             PlugInSettingsHandler = new PluginSettingsHandler();
             ViewSettingsHandler = new ViewSettingsHandler(this);
             ChameleonLayersHandler = new ChameleonLayersHandler();
