@@ -34,8 +34,7 @@ public class ChangeSectorNameModal : Dialog {
         // The text is applied as typed, including an empty name.
         setButton.Click += (sender, e) => {
             obj.SetChameleonName(textBox.Text);
-            var sector = ChameleonPlugIn.Instance.GetCurrentSectorCalculation(obj.Id);
-            if (sector != null) sector.Name = textBox.Text;
+            ChameleonPlugIn.Instance.CurrentSectorCalculations[obj.Id].Name = textBox.Text;
             ChameleonPlugIn.Instance.SetCurrentAnalysis(ChameleonPlugIn.Instance.CurrentAnalysisResult);
             Close();
         };
