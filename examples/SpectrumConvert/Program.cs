@@ -19,7 +19,7 @@ static class Program
             Console.WriteLine(converter.GetPercentComplete() + "%");
             Thread.Sleep(100);
         }
-        Console.WriteLine(converter.Abend() ? "cancelled" : "complete: 100%");
+        Console.WriteLine(converter.Abend() ? "cancelled" : "complete: " + converter.GetPercentComplete() + "%");
         return 0;
     }
 }
