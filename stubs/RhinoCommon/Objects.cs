@@ -22,14 +22,16 @@ namespace Rhino.DocObjects
   }
 
   // A layer taken from a document's table is live: renaming it or changing its visibility raises Modified at once.
+  // Visibility carries down to the sublayers: they go off with their parent, keeping their persistent visibility (the one
+  // last set on them), and come back on with it where that is on; each layer that changes raises Modified.
   public class Layer : ModelComponent
   {
     [NonSerialized] internal RhinoDoc Doc;
     string _name;
-    bool _visible = true;
+    bool _visible = true, _persistentVisible = true;
 
     public string Name { get => _name; set { _name = value; Changed(); } }
-    public bool IsVisible { get => _visible; set { if (_visible == value) return; _visible = value; Changed(); } }
+    public bool IsVisible { get => _visible; set { _persistentVisible = value; SetVisible(value); } }
     public Color Color { get; set; } = Color.Black;
     public Guid ParentLayerId { get; set; }
     internal Layer Parent => Doc?.Layers.List.FirstOrDefault(l => l.Id == ParentLayerId);
@@ -39,6 +41,14 @@ namespace Rhino.DocObjects
     {
       var children = Doc?.Layers.List.Where(l => !l.IsDeleted && l.ParentLayerId == Id).ToArray();
       return children?.Length > 0 ? children : null;
+    }
+
+    void SetVisible(bool visible)
+    {
+      if (_visible == visible) return;
+      _visible = visible;
+      Changed();
+      foreach (var child in GetChildren() ?? new Layer[0]) child.SetVisible(visible && child._persistentVisible);
     }
 
     void Changed() => Doc?.Layers.Raise(LayerTableEventType.Modified, this);

@@ -78,6 +78,30 @@ namespace Chameleon.Tests
             Assert.Equal(v2, Reopen(doc).SelectedVersion.Id);
         }
 
+        static void AssertShown(RhinoDoc doc, string version, bool shown) =>
+            Assert.All(doc.Layers.Where(l => !l.IsDeleted && (l.FullPath + "::").StartsWith(version + "::")), l => Assert.Equal(shown, l.IsVisible));
+
+        // A version's layers are hidden and shown with their sublayers, whose changes recalculate the selected version.
+        [Fact]
+        public void SelectingAVersionShowsItsLayersAndFigures()
+        {
+            var doc = Host.NewProjectDocument();
+            var first = Doc.ProjectSettings.SelectedVersion.Id;
+            var box = doc.AddBox("Housing", 0, 0, 10, 20, 9);
+            Assert.True(Run("_CopyChameleonVersion \"Copy A\""));
+            AssertShown(doc, "Default version", false);
+            var copied = doc.AddBox("Housing", 50, 50, 10, 10, 3);
+            Host.Idle();
+            Assert.Null(Host.PlugIn.GetCurrentObjectCalculation(box));
+
+            Assert.True(Run("_ChameleonSelectVersion " + first));
+            Host.Idle();
+            AssertShown(doc, "Default version", true);
+            AssertShown(doc, "Copy A", false);
+            Assert.NotNull(Host.PlugIn.GetCurrentObjectCalculation(box));
+            Assert.Null(Host.PlugIn.GetCurrentObjectCalculation(copied));
+        }
+
         [Fact]
         public void TheLastVersionIsNotDeleted()
         {
