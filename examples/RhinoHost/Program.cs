@@ -130,7 +130,10 @@ static class Program
         var n = w.Skip(3).Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
         var curve = new Polyline(new[] { new Point3d(n[0], n[1], 0), new Point3d(n[0] + n[2], n[1], 0), new Point3d(n[0] + n[2], n[1] + n[3], 0),
             new Point3d(n[0], n[1] + n[3], 0), new Point3d(n[0], n[1], 0) }).ToNurbsCurve();
+        // Drawn as Rhino's drawing commands draw: in an undo record of its own.
+        uint record = Doc.BeginUndoRecord("add " + w[1]);
         var id = Doc.Objects.Add(w[1] == "box" ? Extrusion.Create(curve, n[4], true) : (GeometryBase)curve, new ObjectAttributes { LayerIndex = layer.Index });
+        Doc.EndUndoRecord(record);
         Console.WriteLine($"Added {id} on {layer.FullPath}");
     }
 

@@ -30,8 +30,19 @@ namespace Rhino.DocObjects
     string _name;
     bool _visible = true, _persistentVisible = true;
 
-    public string Name { get => _name; set { _name = value; Changed(); } }
-    public bool IsVisible { get => _visible; set { _persistentVisible = value; SetVisible(value); } }
+    public string Name { get => _name; set { var old = _name; _name = value; Doc?.AddUndo(() => Name = old); Changed(); } }
+
+    public bool IsVisible
+    {
+      get => _visible;
+      set
+      {
+        bool old = _persistentVisible;
+        _persistentVisible = value;
+        Doc?.AddUndo(() => IsVisible = old);
+        SetVisible(value);
+      }
+    }
     public Color Color { get; set; } = Color.Black;
     public Guid ParentLayerId { get; set; }
     internal Layer Parent => Doc?.Layers.List.FirstOrDefault(l => l.Id == ParentLayerId);

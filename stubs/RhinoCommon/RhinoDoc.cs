@@ -36,8 +36,9 @@ namespace Rhino
   {
     static uint s_lastSerial, s_lastUndo;
     static readonly List<RhinoDoc> s_open = new List<RhinoDoc>();
-    readonly Stack<List<(EventHandler<CustomUndoEventArgs> Handler, object Tag)>> _undo = new Stack<List<(EventHandler<CustomUndoEventArgs>, object)>>(), _redo = new Stack<List<(EventHandler<CustomUndoEventArgs>, object)>>();
-    List<(EventHandler<CustomUndoEventArgs> Handler, object Tag)> _record;
+    // A record's steps each take whether they run for redo.
+    readonly Stack<List<Action<bool>>> _undo = new Stack<List<Action<bool>>>(), _redo = new Stack<List<Action<bool>>>();
+    List<Action<bool>> _record;
     uint _recordSerial;
 
     RhinoDoc()
@@ -107,12 +108,13 @@ namespace Rhino
       if (ActiveDoc == this) ActiveDoc = null;
     }
 
-    // Undo: records hold the custom undo events added while they are open; Undo/Redo replay a record's handlers,
-    // and what the handlers add again forms the record for the other direction.
+    // Undo: records hold the custom undo events added while they are open and the inverse of each change the layer and object
+    // tables made meanwhile; Undo/Redo run a record's steps last to first, and what they add again (handlers' events, the
+    // tables' inverses) forms the record for the other direction.
     public uint BeginUndoRecord(string description)
     {
       if (_record != null) return 0;
-      _record = new List<(EventHandler<CustomUndoEventArgs>, object)>();
+      _record = new List<Action<bool>>();
       return _recordSerial = ++s_lastUndo;
     }
 
@@ -127,19 +129,21 @@ namespace Rhino
     public bool AddCustomUndoEvent(string description, EventHandler<CustomUndoEventArgs> undoEvent, object tag)
     {
       if (_record == null || undoEvent == null) return false;
-      _record.Add((undoEvent, tag));
+      _record.Add(redo => undoEvent(this, new CustomUndoEventArgs(this, tag, redo)));
       return true;
     }
+
+    internal void AddUndo(Action undo) => _record?.Add(redo => undo());
 
     public bool Undo() => Replay(_undo, _redo, false);
     public bool Redo() => Replay(_redo, _undo, true);
 
-    bool Replay(Stack<List<(EventHandler<CustomUndoEventArgs> Handler, object Tag)>> from, Stack<List<(EventHandler<CustomUndoEventArgs>, object)>> to, bool redo)
+    bool Replay(Stack<List<Action<bool>>> from, Stack<List<Action<bool>>> to, bool redo)
     {
       if (from.Count == 0 || _record != null) return false;
       var record = from.Pop();
-      _record = new List<(EventHandler<CustomUndoEventArgs>, object)>();
-      for (int i = record.Count - 1; i >= 0; i--) record[i].Handler(this, new CustomUndoEventArgs(this, record[i].Tag, redo));
+      _record = new List<Action<bool>>();
+      for (int i = record.Count - 1; i >= 0; i--) record[i](redo);
       if (_record.Count > 0) to.Push(_record);
       _record = null;
       return true;

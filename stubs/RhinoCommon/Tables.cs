@@ -43,7 +43,7 @@ namespace Rhino.DocObjects.Tables
       var added = new Layer { Name = layer.Name, Color = layer.Color, IsVisible = layer.IsVisible, ParentLayerId = layer.ParentLayerId,
         Id = layer.Id == Guid.Empty ? Guid.NewGuid() : layer.Id, Index = List.Count, Doc = _doc };
       List.Add(added);
-      Raise(LayerTableEventType.Added, added);
+      SetDeleted(added, false, LayerTableEventType.Added);
       return added.Index;
     }
 
@@ -52,8 +52,7 @@ namespace Rhino.DocObjects.Tables
     {
       var l = layer == null ? null : FindId(layer.Id);
       if (l == null || l.Index == CurrentIndex || _doc.Objects.FindByLayer(l).Length > 0 || l.GetChildren() != null) return false;
-      l.IsDeleted = true;
-      Raise(LayerTableEventType.Deleted, l);
+      SetDeleted(l, true, LayerTableEventType.Deleted);
       return true;
     }
 
@@ -61,16 +60,25 @@ namespace Rhino.DocObjects.Tables
     {
       var l = FindIndex(layerIndex);
       if (l == null || !l.IsDeleted) return false;
-      l.IsDeleted = false;
-      Raise(LayerTableEventType.Undeleted, l);
+      SetDeleted(l, false, LayerTableEventType.Undeleted);
       return true;
+    }
+
+    // The inverse, kept in the open undo record, deletes an added layer and undeletes a deleted one.
+    void SetDeleted(Layer l, bool deleted, LayerTableEventType type)
+    {
+      l.IsDeleted = deleted;
+      _doc.AddUndo(() => SetDeleted(l, !deleted, deleted ? LayerTableEventType.Undeleted : LayerTableEventType.Deleted));
+      Raise(type, l);
     }
 
     public bool SetCurrentLayerIndex(int layerIndex, bool quiet)
     {
       var l = FindIndex(layerIndex);
       if (l == null || l.IsDeleted) return false;
+      int old = CurrentIndex;
       CurrentIndex = layerIndex;
+      _doc.AddUndo(() => SetCurrentLayerIndex(old, true));
       Raise(LayerTableEventType.Current, l);
       return true;
     }
@@ -90,7 +98,14 @@ namespace Rhino.DocObjects.Tables
 
     RhinoObject[] All() { lock (_list) return _list.ToArray(); }
 
-    public Guid Add(GeometryBase geometry, ObjectAttributes attributes) => geometry == null ? Guid.Empty : Insert(Guid.NewGuid(), geometry.Duplicate(), attributes).Id;
+    public Guid Add(GeometryBase geometry, ObjectAttributes attributes)
+    {
+      if (geometry == null) return Guid.Empty;
+      var obj = Insert(Guid.NewGuid(), geometry.Duplicate(), attributes);
+      _doc.AddUndo(() => SetDeleted(obj, true, 'd'));
+      return obj.Id;
+    }
+
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes) => Add(mesh, attributes);
     public Guid AddPoint(Point3d point, ObjectAttributes attributes) => Add(new Point(point), attributes);
 
@@ -115,9 +130,7 @@ namespace Rhino.DocObjects.Tables
       int count = 0;
       foreach (var obj in objectIds.ToList().Select(FindId).Where(o => o != null))
       {
-        obj.IsDeleted = true;
-        obj.Selected = false;
-        _doc.Raise('d', obj);
+        SetDeleted(obj, true, 'd');
         count++;
       }
       return count;
@@ -126,9 +139,17 @@ namespace Rhino.DocObjects.Tables
     public bool Undelete(RhinoObject rhinoObject)
     {
       lock (_list) if (rhinoObject == null || !rhinoObject.IsDeleted || !_list.Contains(rhinoObject)) return false;
-      rhinoObject.IsDeleted = false;
-      _doc.Raise('u', rhinoObject);
+      SetDeleted(rhinoObject, false, 'u');
       return true;
+    }
+
+    // The inverse, kept in the open undo record, undeletes a deleted object and deletes an added or undeleted one.
+    void SetDeleted(RhinoObject obj, bool deleted, char kind)
+    {
+      obj.IsDeleted = deleted;
+      if (deleted) obj.Selected = false;
+      _doc.AddUndo(() => SetDeleted(obj, !deleted, deleted ? 'u' : 'd'));
+      _doc.Raise(kind, obj);
     }
 
     public bool Purge(RhinoObject rhinoObject)

@@ -102,6 +102,39 @@ namespace Chameleon.Tests
             Assert.Null(Host.PlugIn.GetCurrentObjectCalculation(copied));
         }
 
+        // Undo reverses what a version command did to the layers and objects together with the plug-in's settings; redo repeats it.
+        [Fact]
+        public void UndoingVersionCommandsReversesTheirLayersAndObjects()
+        {
+            var doc = Host.NewProjectDocument();
+            var box = doc.AddBox("Housing", 0, 0, 10, 20, 9);
+            Assert.True(Run("_CopyChameleonVersion \"Copy A\""));
+            Assert.True(Run("_DeleteChameleonVersion yes"));
+            AssertShown(doc, "Copy A", false);
+
+            Assert.True(doc.Undo());
+            Host.Idle();
+            Assert.Equal("Copy A", Doc.ProjectSettings.SelectedVersion.Name);
+            Assert.Equal("Copy A::Sectors", doc.Layers.FindId(Doc.ProjectSettings.SectorsLayerId.Value).FullPath);
+            AssertShown(doc, "Copy A", true);
+            AssertShown(doc, "Default version", false);
+            var copied = doc.Objects.Single(o => o.Id != box).Id;
+            Assert.NotNull(Host.PlugIn.GetCurrentObjectCalculation(copied));
+
+            Assert.True(doc.Undo());
+            Host.Idle();
+            Assert.DoesNotContain(doc.Layers, l => !l.IsDeleted && l.FullPath.StartsWith("Copy A"));
+            Assert.Equal(box, doc.Objects.Single().Id);
+            AssertShown(doc, "Default version", true);
+            Assert.NotNull(Host.PlugIn.GetCurrentObjectCalculation(box));
+
+            Assert.True(doc.Redo());
+            Host.Idle();
+            Assert.Equal("Copy A::Sectors", doc.Layers.FindId(Doc.ProjectSettings.SectorsLayerId.Value).FullPath);
+            Assert.Equal(copied, doc.Objects.Single(o => o.Id != box).Id);
+            Assert.NotNull(Host.PlugIn.GetCurrentObjectCalculation(copied));
+        }
+
         [Fact]
         public void TheLastVersionIsNotDeleted()
         {
