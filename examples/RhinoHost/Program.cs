@@ -190,10 +190,12 @@ static class Program
     }
 }
 
-// Rhino's UI thread: the plug-in's async handlers (those not running further up this stack) finish here before the next
-// line is read.
+// Rhino's UI thread: the plug-in's async handlers (those not running further up this stack) and its RhinoApp.InvokeOnUiThread
+// calls finish here before the next line is read. Work that a timer hands over later (the selection panels' update, 50 ms
+// after a selection) is waited for as a typing user would: the next line comes once no UI work has arrived for Settle ms.
 sealed class UiThread : SynchronizationContext
 {
+    const int Settle = 250;
     readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
     int _running, _inside;
 
@@ -203,9 +205,8 @@ sealed class UiThread : SynchronizationContext
 
     public void Drain()
     {
-        while (_running > _inside || _queue.Count > 0)
+        while (_queue.TryTake(out var action, _running > _inside ? Timeout.Infinite : Settle))
         {
-            var action = _queue.Take();
             _inside++;
             try { action(); } catch (Exception e) { Console.WriteLine("! " + e.Message); } finally { _inside--; }
         }

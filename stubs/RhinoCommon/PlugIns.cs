@@ -35,9 +35,10 @@ namespace Rhino.PlugIns
     internal void Read(RhinoDoc doc, BinaryArchiveReader archive) => ReadDocument(doc, archive, new FileReadOptions());
 
     // Host entry point: creates the assembly's PlugIn subclass, then one instance of each public Command subclass, then calls
-    // OnLoad; the commands are registered when it succeeds. Returns null on failure.
+    // OnLoad; the commands are registered when it succeeds. Returns null on failure. The calling thread is Rhino's UI thread.
     public static PlugIn LoadPlugIn(string assemblyPath)
     {
+      RhinoApp.UiThread = RhinoApp.UiThread ?? System.Threading.SynchronizationContext.Current;
       var assembly = Assembly.LoadFrom(assemblyPath);
       var loaded = Loaded.FirstOrDefault(p => p.GetType().Assembly == assembly);
       if (loaded != null) return loaded;

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Rhino.Commands;
 using Rhino.Input.Custom;
 
@@ -20,7 +21,16 @@ namespace Rhino
     public static event EventHandler Idle;
     public static void WriteLine(string message) => Console.WriteLine(message);
     public static void WriteLine(string format, object arg0) => Console.WriteLine(format, arg0);
-    public static void InvokeOnUiThread(Delegate method, params object[] args) => method.DynamicInvoke(args);
+
+    // Rhino's UI thread: the synchronization context of the thread that loaded the plug-ins. A call from another thread is
+    // posted to it; with no such context (or on it) the call runs at once.
+    internal static SynchronizationContext UiThread;
+
+    public static void InvokeOnUiThread(Delegate method, params object[] args)
+    {
+      if (UiThread == null || SynchronizationContext.Current == UiThread) method.DynamicInvoke(args);
+      else UiThread.Post(_ => method.DynamicInvoke(args), null);
+    }
 
     // One command per script: its name (leading "_" and "-" stripped, "-" meaning scripted) matched to a loaded command's
     // EnglishName; the following tokens, double quotes grouping, answer its prompts in order. Runs inside an undo record.
