@@ -43,6 +43,7 @@ public class CreateVersionCommand : Command
         // Only update layers when not redoing
         if (!args.CreatedByRedo) settings.UpdateLayersAfterVersionSelect(backup.SelectedVersion, args.Document, args.Document.Layers.CurrentLayer.Id, false);
 
+        WebViewPanel.UpdatePanelsContent<ChameleonSettingsPanel>(args.Document);
         DocumentHandler.Instance.RecalculateAll(args.Document);
     }
     

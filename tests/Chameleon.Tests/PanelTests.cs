@@ -127,6 +127,11 @@ namespace Chameleon.Tests
             Act(v, "createVersion");
             Assert.Equal("Second", settings.SelectedVersion.Name);
             Assert.Contains(doc.Layers, l => l.Name == "Second");
+            doc.Undo();
+            Assert.Equal(first.Name, Names());
+            Assert.DoesNotContain(doc.Layers, l => !l.IsDeleted && l.Name == "Second");
+            doc.Redo();
+            Assert.Equal($"{first.Name},Second", Names());
             Answer("save", new { versionName = "Third", initializeLayers = false });
             Act(v, "copyVersion");
             Answer("save/Third%20renamed");
