@@ -102,6 +102,12 @@ namespace Chameleon
                     }
                     AI = ROUTINE.chase;
                 }
+                // a target that hides in front of the guard is lost
+                else if (!canSeeTarget())
+                {
+                    targetDetected = false;
+                    AI = ROUTINE.patrol;
+                }
             }
             // check if guard can quit chasing
             else if (Vector2.Distance(target.pos, pos) > 

@@ -160,6 +160,14 @@ namespace Chameleon.GameTests
             string flashlight = TestGame.Level("flashlight", floors + wallpaper + "<flashguard x=\"1000\" y=\"522\" radius=\"1000\"/>");
             Assert.False(Caught(g, flashlight, 600));
             Assert.True(Caught(g, flashlight, 600, Floor, Keys.D));
+
+            // Seen and chased, the chameleon hides in front of the guard, who gives up the chase.
+            g.Play(TestGame.Level("chased", floors + "<background x=\"200\" y=\"400\" width=\"500\" height=\"200\" tex=\"wallpaper-red\"/><guard x=\"1000\" y=\"544\" radius=\"1000\"/>"));
+            g.Put(750, Floor);
+            Assert.Equal(Guard.ROUTINE.chase, g.Guards[0].AI);
+            g.Put(500, Floor);
+            g.While(GameState.Playing);
+            Assert.Equal((GameState.Playing, Guard.ROUTINE.patrol), (g.State, g.Guards[0].AI));
         });
 
         [Fact]
