@@ -713,11 +713,15 @@ namespace Chameleon
         {
             screenFade = 0;
             transitionTimer = 0f;
-            // The state here picks what to load: Win goes to nextLevel, Lose repeats currentLevel,
-            // TheEnd goes back to the title with level1.
+            // The state here picks what to load: Win goes to nextLevel, or to the end after the last
+            // level, Lose repeats currentLevel, TheEnd goes back to the title with level1.
             if (state == GameState.Win && nextLevel != null)
             {
                 LoadLevel(nextLevel);
+            }
+            else if (state == GameState.Win)
+            {
+                state = GameState.TheEnd;
             }
             else if (state == GameState.Lose)
             {

@@ -103,8 +103,6 @@ namespace Chameleon.GameTests
             Assert.Equal(("level2", GameState.Playing), (g.Current, g.State));
             g.win();
             g.Press(Keys.Space);
-            Assert.Equal(GameState.Win, g.State);
-            g.While(GameState.Win);
             Assert.Equal(GameState.TheEnd, g.State);
         });
 
