@@ -383,6 +383,7 @@ namespace Chameleon
                     }
                 }
             }
+            reader.Close();
 
             // This only decides the state when LoadLevel is called from resetGame; from the title
             // screen, screenCardControls sets ShowingTutorialCard afterwards regardless, and a
@@ -630,8 +631,10 @@ namespace Chameleon
 
         private void playingControls()
         {
-            // Pressing both A and D, or neither, counts as no input and the player slows down.
-            if (!(newKeyState.IsKeyDown(Keys.D) ^ newKeyState.IsKeyDown(Keys.A)))
+            // Pressing both A and D, or neither, counts as no input and the player slows down; S
+            // with neither stops the player.
+            if (!(newKeyState.IsKeyDown(Keys.D) ^ newKeyState.IsKeyDown(Keys.A)) &&
+                !(newKeyState.IsKeyDown(Keys.S) && newKeyState.IsKeyUp(Keys.D)))
             {
                 player.decelerate();
             }

@@ -36,10 +36,10 @@ namespace Chameleon
         public ElevatorState State
         {
             get { return state; }
-            // Setting the state only changes animation direction; the stored state field never
-            // changes here.
+            // Setting the state also sets the door animation's direction.
             set 
             { 
+                state = value;
                 animManager.Animations["elevator_open"].animateForward = value == ElevatorState.Opening;
             }
         }
