@@ -83,7 +83,7 @@ namespace Chameleon
         /// </summary>
         public static List<NurbsCurve> ParseFloor(RhinoObject rhinoObject, Plane plane)
         {
-            if (rhinoObject.ObjectType == ObjectType.PolysrfFilter || rhinoObject.ObjectType == ObjectType.Extrusion ) 
+            if (rhinoObject.ObjectType == ObjectType.Brep || rhinoObject.ObjectType == ObjectType.Extrusion ) 
             {
                 var brep = Brep.TryConvertBrep(rhinoObject.Geometry);
                 if (Intersection.BrepPlane(brep, plane, 0.01, out Curve[] intersection, out _))
