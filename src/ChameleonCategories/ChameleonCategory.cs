@@ -50,7 +50,7 @@ namespace Chameleon.ChameleonCategories
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Id.GetHashCode();
         }
 
         /// <summary>
