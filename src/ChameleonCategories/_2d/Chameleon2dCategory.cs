@@ -44,16 +44,16 @@ namespace Chameleon.ChameleonCategories._2d
         }
 
         /// <summary>
-        /// Breps are measured as a list containing one brep. Every other accepted type is cast to
-        /// Curve here.
+        /// Breps and surfaces are measured as a list containing one brep. Curves, the other accepted
+        /// type, are cast to Curve here.
         /// </summary>
         protected ObjectCalculationResult Calculate2dData(RhinoObject rhinoObject, List<RhinoObject> sectors)
         {
             var areaCalculation = new ObjectCalculationResult();
             GroundAreaData groundData;
-            if (rhinoObject.ObjectType == ObjectType.Brep)
+            if (rhinoObject.ObjectType == ObjectType.Brep || rhinoObject.ObjectType == ObjectType.Surface)
             {
-                groundData = Calculator.ComputeGroundArea(new List<Brep>{(Brep)rhinoObject.Geometry}, sectors);
+                groundData = Calculator.ComputeGroundArea(new List<Brep>{Brep.TryConvertBrep(rhinoObject.Geometry)}, sectors);
             }
             else
             {
