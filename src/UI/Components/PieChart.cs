@@ -50,9 +50,13 @@ namespace Chameleon.UI.Components
             double servicesPercent = sector.SectorServicesArea / totalSectorArea;
             double officesPercent = sector.SectorOfficesArea / totalSectorArea;
 
-            DrawSlice(0, residentialPercent, ChamiGraphics.Residential);
-            DrawSlice(residentialPercent, servicesPercent, ChamiGraphics.Services);
-            DrawSlice(residentialPercent + servicesPercent, officesPercent, ChamiGraphics.Offices);
+            // A zero total draws no slices and leaves the grey ring from Initialize.
+            if (totalSectorArea != 0)
+            {
+                DrawSlice(0, residentialPercent, ChamiGraphics.Residential);
+                DrawSlice(residentialPercent, servicesPercent, ChamiGraphics.Services);
+                DrawSlice(residentialPercent + servicesPercent, officesPercent, ChamiGraphics.Offices);
+            }
 
             // Must run after the slices, so the background disc turns the wedges into a ring.
             DrawBoundaries();
