@@ -117,7 +117,10 @@ namespace Chameleon.UI.Components
             PointF point = new PointF((float)(radius * x) - 17 + _graphics.ClipBounds.Width / 2, (float)(radius * y) - fontSize + _graphics.ClipBounds.Height / 2);
 
             // The fraction is shown as a percentage, so 0.25 is labelled from 25.
-            _graphics.DrawText(new Font(SystemFont.Default, fontSize), ChamiGraphics.Black, point, (lengthPercent * 100).ToNumberString() + "%");
+            using (var font = new Font(SystemFont.Default, fontSize))
+            {
+                _graphics.DrawText(font, ChamiGraphics.Black, point, (lengthPercent * 100).ToNumberString() + "%");
+            }
         }
 
         private void Initialize()
