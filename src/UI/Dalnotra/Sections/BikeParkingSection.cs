@@ -14,12 +14,12 @@ namespace Chameleon.UI.Dalnotra.Sections
 
     /// <summary>
     /// Count and requirement are rounded before dividing, so the percentage matches the whole
-    /// numbers in the label. Example: 9.6 of 12.4 becomes 10 / 12, about 83%. A requirement of
-    /// exactly 0 gives 0.
+    /// numbers in the label. Example: 9.6 of 12.4 becomes 10 / 12, about 83%. A requirement that
+    /// rounds to 0 gives 0.
     /// </summary>
     private static double GetRatio(DataObjects.AreaCalculations sector)
     {
-      return sector.SectorBikeParkingsNeeded == 0 ? 0 : Math.Round(sector.SectorBikeParkingsCount) / Math.Round(sector.SectorBikeParkingsNeeded);
+      return Math.Round(sector.SectorBikeParkingsNeeded) == 0 ? 0 : Math.Round(sector.SectorBikeParkingsCount) / Math.Round(sector.SectorBikeParkingsNeeded);
     }
 
     /// <summary>

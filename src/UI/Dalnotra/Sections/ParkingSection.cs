@@ -14,12 +14,12 @@ namespace Chameleon.UI.Dalnotra.Sections
 
     /// <summary>
     /// Count and requirement are rounded before dividing, so the percentage agrees with the whole
-    /// numbers shown. Example: 19.5 of 40.2 becomes 20 / 40, or 50%. A requirement of exactly 0
+    /// numbers shown. Example: 19.5 of 40.2 becomes 20 / 40, or 50%. A requirement that rounds to 0
     /// gives 0.
     /// </summary>
     private static double GetRatio(DataObjects.AreaCalculations sector)
     {
-      return sector.SectorParkingsNeeded == 0 ? 0 : Math.Round(sector.SectorParkingsCount) / Math.Round(sector.SectorParkingsNeeded);
+      return Math.Round(sector.SectorParkingsNeeded) == 0 ? 0 : Math.Round(sector.SectorParkingsCount) / Math.Round(sector.SectorParkingsNeeded);
     }
 
     /// <summary>
