@@ -63,6 +63,7 @@ namespace Chameleon.UI.ObjectSettings.Sections
                         MessageBox.Show("Composition is equal to object's category composition.", "Compositions are equal");
 
                         rhinoObject.SetCustomBuildingComposition(null);
+                        plugIn.RecalculateObject(rhinoObject.Id);
                         SetCompositionInfo(categoryComposition, null, colorScheme, rhinoObject, plugIn);
                         useCategoryCompositionButton.Enabled = false;
                     }
