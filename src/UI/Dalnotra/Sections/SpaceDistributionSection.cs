@@ -69,6 +69,7 @@ public class SpaceDistributionSection : Section {
         }
 
 
+        graphics.Dispose();
         _imageView.Image = canvas;
         Content = new StackLayout {
             Spacing = 5,
