@@ -56,12 +56,12 @@ namespace Chameleon.UI.Builders.Categories
             };
             treeRadiusBox.Bind(tb => tb.Value, _category, res => res.TreeRadius);
 
-            // The increment of 0.01 is finer than the one decimal place shown, so a single step
-            // may not change the displayed value.
+            // The increment of 0.01 matches the two decimal places shown, so every step changes
+            // the displayed value.
             var co2ConsumptionBox = new NumericStepper
             {
                 Increment = 0.01,
-                DecimalPlaces = 1,
+                DecimalPlaces = 2,
                 MaxValue = 100,
                 MinValue = 0
             };
