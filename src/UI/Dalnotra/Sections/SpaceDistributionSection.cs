@@ -159,7 +159,7 @@ public class SpaceDistributionSection : Section {
         var totalArea = sectorResults.SectorResult.SectorFloorArea;
 
         foreach (var categoryResult in sectorResults.BuildingsCategoryResults) {
-            var percentage = categoryResult.CategoryResult.SectorFloorArea / totalArea;
+            var percentage = totalArea == 0 ? 0 : categoryResult.CategoryResult.SectorFloorArea / totalArea;
             var color = chameleonLayersHandler.GetLayerColor(categoryResult.Category.LayerId);
 
             legend.Rows.Add(new TableRow {
