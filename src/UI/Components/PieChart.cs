@@ -50,9 +50,13 @@ namespace Chameleon.UI.Components
             double servicesPercent = sector.SectorServicesArea / totalSectorArea;
             double officesPercent = sector.SectorOfficesArea / totalSectorArea;
 
-            DrawSlice(0, residentialPercent, ChamiGraphics.Residential);
-            DrawSlice(residentialPercent, servicesPercent, ChamiGraphics.Services);
-            DrawSlice(residentialPercent + servicesPercent, officesPercent, ChamiGraphics.Offices);
+            // A zero total draws no slices and leaves the grey ring from Initialize.
+            if (totalSectorArea != 0)
+            {
+                DrawSlice(0, residentialPercent, ChamiGraphics.Residential);
+                DrawSlice(residentialPercent, servicesPercent, ChamiGraphics.Services);
+                DrawSlice(residentialPercent + servicesPercent, officesPercent, ChamiGraphics.Offices);
+            }
 
             // Must run after the slices, so the background disc turns the wedges into a ring.
             DrawBoundaries();
@@ -113,7 +117,10 @@ namespace Chameleon.UI.Components
             PointF point = new PointF((float)(radius * x) - 17 + _graphics.ClipBounds.Width / 2, (float)(radius * y) - fontSize + _graphics.ClipBounds.Height / 2);
 
             // The fraction is shown as a percentage, so 0.25 is labelled from 25.
-            _graphics.DrawText(new Font(SystemFont.Default, fontSize), ChamiGraphics.Black, point, (lengthPercent * 100).ToNumberString() + "%");
+            using (var font = new Font(SystemFont.Default, fontSize))
+            {
+                _graphics.DrawText(font, ChamiGraphics.Black, point, (lengthPercent * 100).ToNumberString() + "%");
+            }
         }
 
         private void Initialize()
