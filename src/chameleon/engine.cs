@@ -185,6 +185,11 @@ namespace chameleon
                 FirstBin = BitConverter.ToUInt32(buffer, (19));
                 NumberOfBins = BitConverter.ToUInt16(buffer, (23));
 
+                if(FirstBin < StartBin)
+                {
+                    return(0);
+                }
+
                 for(short i=0;i<NumberOfBins;i++)
                 {
                     power[(FirstBin-StartBin)/Stride+i] = BitConverter.ToInt16(buffer,(25+i*2));

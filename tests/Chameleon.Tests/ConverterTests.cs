@@ -46,8 +46,8 @@ namespace Chameleon.Tests
         static byte[] Spectrum(uint totalBins, ushort stride, ushort samples, short refLevel, byte flags, uint firstBin, params int[] dBm) =>
             Record(6, new object[] { 48000u, totalBins, stride, samples, refLevel, flags, firstBin, (ushort)dBm.Length }.Concat(Powers(dBm)).ToArray());
 
-        static byte[] Trigger(uint totalBins, ushort stride, ushort samples, short power, ushort delay, short refLevel, byte flags, params int[] dBm) =>
-            Record(10, new object[] { 48000u, totalBins, stride, samples, power, delay, refLevel, flags, 48000u, (ushort)dBm.Length }.Concat(Powers(dBm)).ToArray());
+        static byte[] Trigger(uint totalBins, ushort stride, ushort samples, short power, ushort delay, short refLevel, byte flags, uint firstBin, params int[] dBm) =>
+            Record(10, new object[] { 48000u, totalBins, stride, samples, power, delay, refLevel, flags, firstBin, (ushort)dBm.Length }.Concat(Powers(dBm)).ToArray());
 
         static conversion Start(char delimiter, int key, out string output, params byte[][] records)
         {
@@ -75,7 +75,7 @@ namespace Chameleon.Tests
                 Header(), Rtc(3, 14, 24, 9, 26, 53), Marker(1000),
                 Spectrum(10, 2, 800, -20, 0, 48000, -80, -81, -82, -83, -84),
                 Spectrum(10, 2, 800, -20, 0, 48010, -85, -86, -87, -88, -60),
-                Marker(1001), Trigger(5, 4, 267, -50, 8, -10, 1, -70, -71, -72, -73, -74));
+                Marker(1001), Trigger(5, 4, 267, -50, 8, -10, 1, 48000, -70, -71, -72, -73, -74));
 
             Assert.Equal(new[]
             {
@@ -88,7 +88,7 @@ namespace Chameleon.Tests
         public void TriggerSweepsGoToTheirOwnColumnsWithTheChosenDelimiter()
         {
             var lines = Convert(';', 1 | 2 | 16 | 32 | 64 | 128 | 512,
-                Header(), Marker(7), Trigger(5, 4, 267, -50, 8, -10, 1, -70, -71, -72, -73, -74));
+                Header(), Marker(7), Trigger(5, 4, 267, -50, 8, -10, 1, 48000, -70, -71, -72, -73, -74));
 
             Assert.EndsWith(";\"Trigger Power (dBm)\";\"Trigger Delay (nS)\";Power#1 (dBm)", lines[0]);
             Assert.Equal("01/02/2023;08:00:00;7;-10;300;yes;2400.00;2401.00;200;-50;100.0000;-70;-71;-72;-73;-74", lines[1]);
@@ -102,6 +102,11 @@ namespace Chameleon.Tests
                 Spectrum(4, 1, 1600, 0, 0, 48002, -5, -6));
 
             Assert.Equal(new[] { "2400.00,2400.20,50,-1,-2,-3,-4" }, lines.Skip(1));
+
+            // a trigger packet whose first bin lies before the sweep's start is skipped like a spectrum one
+            lines = Convert(',', 512, Trigger(2, 1, 1600, 0, 0, 0, 0, 47990, -1, -2), Trigger(2, 1, 1600, 0, 0, 0, 0, 48000, -3, -4));
+
+            Assert.Equal(new[] { "2400.00,2400.10,50,0,0.0000,-3,-4" }, lines.Skip(1));
         }
 
         [Theory]
