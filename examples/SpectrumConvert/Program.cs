@@ -19,7 +19,7 @@ static class Program
             Console.WriteLine(converter.GetPercentComplete() + "%");
             Thread.Sleep(100);
         }
-        Console.WriteLine(converter.Abend() ? "cancelled" : "complete: " + converter.GetPercentComplete() + "%");
-        return 0;
+        Console.WriteLine((converter.Abend() ? "failed at " : "complete: ") + converter.GetPercentComplete() + "%");
+        return converter.Abend() ? 1 : 0;
     }
 }

@@ -55,7 +55,7 @@ namespace chameleon
 		{
 			Engine.CreateHeaderString();
 			writer.WriteLine(Engine.HeaderString);
-			while(!ShuttingDown)
+			while(!ShuttingDown && BytesRead<InputLength)
 			{
 				try
 				{
@@ -66,7 +66,7 @@ namespace chameleon
 					BytesRead +=2;
 
 					buffer = reader.ReadBytes(length);
-					BytesRead+= length;
+					BytesRead+= buffer.Length;
 
 					int outputit = Engine.Parse(id, length, ref buffer);
 			
@@ -78,6 +78,7 @@ namespace chameleon
 				}
 				catch(Exception)
 				{
+					Cancelled=true;
 					break;
 				}
 			}
@@ -93,6 +94,10 @@ namespace chameleon
 		}
 		public int GetPercentComplete()
 		{
+			if(InputLength==0)
+			{
+				return(100);
+			}
 			return((int)((BytesRead*100)/InputLength));
 		}
 

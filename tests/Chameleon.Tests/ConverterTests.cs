@@ -137,5 +137,17 @@ namespace Chameleon.Tests
             Assert.True(converter.Abend());
             Assert.Equal(new[] { "\"Time Marker\"" }, File.ReadAllLines(output));
         }
+
+        [Fact]
+        public void AConversionIsCompleteOnlyWhenEveryRecordIsRead()
+        {
+            Assert.Equal(new[] { "\"Time Marker\"" }, Convert(',', 16));
+
+            // a marker record two bytes short stops the conversion before the records after it
+            var converter = Start(',', 16, out _, Marker(1), Record(172, (ushort)2), Marker(3));
+            while (!converter.Complete()) Thread.Sleep(5);
+
+            Assert.True(converter.Abend());
+        }
     }
 }
