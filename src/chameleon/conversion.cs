@@ -85,6 +85,7 @@ namespace chameleon
 			if(ShuttingDown)
 			{
 				Cancelled=true;
+				ShuttingDown=false;
 			}
 			reader.Close();
 			writer.Close();

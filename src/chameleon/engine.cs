@@ -316,6 +316,8 @@ namespace chameleon
         {
             bool needDelim=false;
 
+            HeaderString="";
+
             if((SelectionKey&1)>0)
             {
                 HeaderString +="\"RTC Date\"";
