@@ -41,7 +41,15 @@ namespace chameleon
 			reader = new BinaryReader(input);
 			InputLength = input.Length;
 
-			output = new FileStream(outfile, FileMode.Create, FileAccess.Write);
+			try
+			{
+				output = new FileStream(outfile, FileMode.Create, FileAccess.Write);
+			}
+			catch(Exception)
+			{
+				reader.Close();
+				throw;
+			}
 			writer = new StreamWriter(output);
 
 			BytesRead=0;
@@ -60,13 +68,13 @@ namespace chameleon
 				try
 				{
 					id=reader.ReadByte();
-					BytesRead +=1;
+					Interlocked.Add(ref BytesRead, 1);
 
 					length=reader.ReadUInt16();
-					BytesRead +=2;
+					Interlocked.Add(ref BytesRead, 2);
 
 					buffer = reader.ReadBytes(length);
-					BytesRead+= buffer.Length;
+					Interlocked.Add(ref BytesRead, buffer.Length);
 
 					int outputit = Engine.Parse(id, length, ref buffer);
 			
@@ -99,7 +107,7 @@ namespace chameleon
 			{
 				return(100);
 			}
-			return((int)((BytesRead*100)/InputLength));
+			return((int)((Interlocked.Read(ref BytesRead)*100)/InputLength));
 		}
 
 		public bool Complete()
