@@ -41,7 +41,15 @@ namespace chameleon
 			reader = new BinaryReader(input);
 			InputLength = input.Length;
 
-			output = new FileStream(outfile, FileMode.Create, FileAccess.Write);
+			try
+			{
+				output = new FileStream(outfile, FileMode.Create, FileAccess.Write);
+			}
+			catch(Exception)
+			{
+				reader.Close();
+				throw;
+			}
 			writer = new StreamWriter(output);
 
 			BytesRead=0;
@@ -55,18 +63,18 @@ namespace chameleon
 		{
 			Engine.CreateHeaderString();
 			writer.WriteLine(Engine.HeaderString);
-			while(!ShuttingDown)
+			while(!ShuttingDown && BytesRead<InputLength)
 			{
 				try
 				{
 					id=reader.ReadByte();
-					BytesRead +=1;
+					Interlocked.Add(ref BytesRead, 1);
 
 					length=reader.ReadUInt16();
-					BytesRead +=2;
+					Interlocked.Add(ref BytesRead, 2);
 
 					buffer = reader.ReadBytes(length);
-					BytesRead+= length;
+					Interlocked.Add(ref BytesRead, buffer.Length);
 
 					int outputit = Engine.Parse(id, length, ref buffer);
 			
@@ -78,12 +86,14 @@ namespace chameleon
 				}
 				catch(Exception)
 				{
+					Cancelled=true;
 					break;
 				}
 			}
 			if(ShuttingDown)
 			{
 				Cancelled=true;
+				ShuttingDown=false;
 			}
 			reader.Close();
 			writer.Close();
@@ -93,7 +103,11 @@ namespace chameleon
 		}
 		public int GetPercentComplete()
 		{
-			return((int)((BytesRead*100)/InputLength));
+			if(InputLength==0)
+			{
+				return(100);
+			}
+			return((int)((Interlocked.Read(ref BytesRead)*100)/InputLength));
 		}
 
 		public bool Complete()
