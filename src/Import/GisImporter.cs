@@ -296,7 +296,10 @@ namespace Chameleon.Import
       if (sz == 1)
       {
         var m = Mesh.CreateFromPlanarBoundary(outerCurve, MeshingParameters.FastRenderMesh, 0.001);
-        result.Append(m);
+        if (m != null)
+        {
+          result.Append(m);
+        }
         result.UnifyNormals();
       }
       else

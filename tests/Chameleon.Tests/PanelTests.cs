@@ -297,6 +297,7 @@ namespace Chameleon.Tests
         [Theory]
         [InlineData(1)]
         [InlineData(5)]
+        [InlineData(31)]
         public void ChameleonPanelImportsAShapefileIntoALayer(int shapeType)
         {
             var doc = Host.NewProjectDocument();
@@ -338,17 +339,21 @@ namespace Chameleon.Tests
             Assert.Single(Panels.GetPanels<ObjectCalculationsPanel>(doc));
         }
 
-        // A one-feature shapefile in WGS 84 near 13.4 E 52.5 N: a point, or a polygon 0.001 degrees square; field name = "f1".
+        // A one-feature shapefile in WGS 84 near 13.4 E 52.5 N: a point, or a polygon 0.001 degrees square, or a multipatch of that
+        // square as a triangle strip beside an outer ring with one corner 5 up (not planar, so only the strip is meshed); field name = "f1".
         static string Shapefile(int type)
         {
             var path = Path.Combine(Host.Folder, "gis" + type);
-            var pts = type == 1 ? new[] { 13.4, 52.5 } : new[] { 13.4, 52.5, 13.4, 52.501, 13.401, 52.501, 13.401, 52.5, 13.4, 52.5 };
+            var square = new[] { 13.4, 52.5, 13.4, 52.501, 13.401, 52.501, 13.401, 52.5, 13.4, 52.5 };
+            var pts = type == 1 ? new[] { 13.4, 52.5 } : type == 5 ? square : new[] { 13.4, 52.5, 13.401, 52.5, 13.4, 52.501, 13.401, 52.501 }.Concat(square).ToArray();
             var box = new[] { 13.4, 52.5, pts.Max(x => x < 50 ? x : 0), pts.Max() };
             var content = new MemoryStream();
             var w = new BinaryWriter(content);
             w.Write(type);
             if (type == 5) { foreach (var d in box) w.Write(d); w.Write(1); w.Write(5); w.Write(0); }
+            if (type == 31) { foreach (var d in box) w.Write(d); foreach (var i in new[] { 2, 9, 0, 4, 0, 2 }) w.Write(i); }
             foreach (var d in pts) w.Write(d);
+            if (type == 31) foreach (var z in new[] { 0, 5, 0, 0, 0, 0, 0, 0, 5, 0, 0 }) w.Write((double)z);
             byte[] Be(int i) => Enumerable.Reverse(BitConverter.GetBytes(i)).ToArray();
             void Write(string ext, int words, byte[] body)
             {
