@@ -51,7 +51,7 @@ namespace Chameleon.Import
           if (layer == null)
           {
             Console.WriteLine("FAILURE: Couldn't fetch advertised layer " + i);
-            Environment.Exit(-1);
+            throw new ApplicationException("Couldn't fetch advertised layer " + i);
           }
           layers.Add(layer);
         }
