@@ -186,11 +186,11 @@ namespace Chameleon.UI.Modals
                     // The dialog itself is passed so the importer can call the progress methods
                     // below.
                     gisImporter.Import(new[] { path }, layer.Index, _doc, this);
-                    MessageBox.Show(RhinoEtoApp.MainWindow, "GIS import successfully finished");
+                    Application.Instance.Invoke(() => MessageBox.Show(RhinoEtoApp.MainWindow, "GIS import successfully finished"));
                 }
                 catch (Exception)
                 {
-                    MessageBox.Show("GIS import failed", MessageBoxType.Error);
+                    Application.Instance.Invoke(() => MessageBox.Show("GIS import failed", MessageBoxType.Error));
                 }
             });
 
