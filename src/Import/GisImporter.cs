@@ -51,7 +51,7 @@ namespace Chameleon.Import
           if (layer == null)
           {
             Console.WriteLine("FAILURE: Couldn't fetch advertised layer " + i);
-            Environment.Exit(-1);
+            throw new ApplicationException("Couldn't fetch advertised layer " + i);
           }
           layers.Add(layer);
         }
@@ -296,7 +296,10 @@ namespace Chameleon.Import
       if (sz == 1)
       {
         var m = Mesh.CreateFromPlanarBoundary(outerCurve, MeshingParameters.FastRenderMesh, 0.001);
-        result.Append(m);
+        if (m != null)
+        {
+          result.Append(m);
+        }
         result.UnifyNormals();
       }
       else
