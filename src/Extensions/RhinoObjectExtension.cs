@@ -55,7 +55,7 @@ namespace Chameleon.Extensions
 
             var res = JsonConvert.DeserializeObject<Dictionary<Guid, double>>(json, new JsonSerializerSettings
             {
-                TypeNameHandling = TypeNameHandling.Auto
+                TypeNameHandling = TypeNameHandling.None
             });
 
             return res;

@@ -105,7 +105,7 @@ namespace Chameleon.Settings
     }
 
     // Serializer settings
-    private JsonSerializerSettings _serializer = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.Auto };
+    private JsonSerializerSettings _serializer = new JsonSerializerSettings() { TypeNameHandling = TypeNameHandling.None };
 
     // Constructor
     public DocumentSettingsHandler()

@@ -48,13 +48,16 @@ namespace Chameleon.Tests
             Assert.All(reopened.CategoryLayerAssignment, p => Assert.Equal(Doc.CurrentProject.GetCategory(p.Key).Name, RhinoDoc.ActiveDoc.Layers.FindId(p.Value).Name));
         }
 
-        [Fact]
-        public void SettingsOfTheSingleDesignFormAreReadAsOneVersion()
+        // Type names carried in the stored JSON, e.g. of the class the settings were written from, are not followed.
+        [Theory]
+        [InlineData("")]
+        [InlineData("\"$type\":\"Chameleon.MainCalculator.ProjectSettings, Chameleon\",")]
+        public void SettingsOfTheSingleDesignFormAreReadAsOneVersion(string typeName)
         {
             Host.NewProjectDocument();
             Guid sectors = Guid.NewGuid(), category = Guid.NewGuid(), layer = Guid.NewGuid();
             var dictionary = new ArchivableDictionary(0, "Chameleon");
-            dictionary.Set("ProjectSettings", $"{{\"SectorsLayerId\":\"{sectors}\",\"CategoryLayerAssignment\":{{\"{category}\":\"{layer}\"}},\"MetricsGoalSetting\":{{}},\"MetricsHiddenSetting\":{{}}}}");
+            dictionary.Set("ProjectSettings", $"{{{typeName}\"SectorsLayerId\":\"{sectors}\",\"CategoryLayerAssignment\":{{\"{category}\":\"{layer}\"}},\"MetricsGoalSetting\":{{}},\"MetricsHiddenSetting\":{{}}}}");
 
             Doc.ReadFromDictionary(dictionary);
 
