@@ -79,6 +79,11 @@ namespace Chameleon.Tests
             var loaded = Loaded(HeadlessPlatform.Html(v));
             Assert.Equal(JTokenType.Null, loaded["selectedProject"].Type);
             Assert.True((bool)loaded["isLicensed"]);
+            // A sync with no project chosen yet is done with, so the next action runs.
+            var mine = doc.Layers[doc.Layers.Add(new Layer { Name = "Mine" })];
+            Act(v, "syncWebAppData/true");
+            Act(v, "selectLayer/" + mine.Id);
+            Assert.Equal(mine.Id, doc.Layers.CurrentLayer.Id);
 
             var project = Host.PlugIn.WebAppClient.Projects[0];
             Answer("save", new { selectedProjectId = project.Id, createLayers = true, doNotShowAgain = false });

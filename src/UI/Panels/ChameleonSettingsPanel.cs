@@ -273,7 +273,7 @@ namespace Chameleon.UI.Panels
                 if ((bool)_syncWebAppData)
                 {
                     var newSelectedProject = ChameleonPlugIn.Instance.WebAppClient.Projects
-                        .FirstOrDefault(o => o.Id == ChameleonPlugIn.Instance.DocumentSettingsHandler.CurrentProject.Id);
+                        .FirstOrDefault(o => o.Id == ChameleonPlugIn.Instance.DocumentSettingsHandler.CurrentProject?.Id);
                     // When the project is no longer in the downloaded list the current one is kept
                     // and the panel is not refreshed here.
                     if (newSelectedProject != null)
