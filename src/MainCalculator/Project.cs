@@ -51,8 +51,7 @@ namespace Chameleon.MainCalculator
             Description = v1.Description;
             SimpleCategories = simpleCategories;
             ComposedCategories = v1.ComposedCategories.Select(category => new ComposedCategory(category, simpleCategories)).ToList();
-            // Account is null when no team matches, and UpdateProjectState would then throw when
-            // it reads Account.Id.
+            // Account is null when no team matches.
             Account = accounts.FirstOrDefault(o => o.Id == v1.AccountId);
             CreatedAt = v1.CreatedAt;
 
@@ -86,7 +85,7 @@ namespace Chameleon.MainCalculator
             else
             {
                 //Team can have different access levels for existing and new project, so we should not compare those
-                bool areSame = this.Account.Id == existing.Account.Id && this.Name == existing.Name && this.Description == existing.Description && this.SimpleCategories.Count == existing.SimpleCategories.Count && this.ComposedCategories.Count == existing.ComposedCategories.Count
+                bool areSame = this.Account?.Id == existing.Account?.Id && this.Name == existing.Name && this.Description == existing.Description && this.SimpleCategories.Count == existing.SimpleCategories.Count && this.ComposedCategories.Count == existing.ComposedCategories.Count
                     && this.SimpleCategories.All(sc => existing.SimpleCategories.Any(esc => esc.IsSame(sc)))
                     && this.ComposedCategories.All(cc => existing.ComposedCategories.Any(ecc => ecc.IsSame(cc)));
 

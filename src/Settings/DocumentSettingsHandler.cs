@@ -52,14 +52,14 @@ namespace Chameleon.Settings
           {
             _projectSettings = new ProjectSettings();
 
-            if (_project?.Account.Id == value.Account.Id)
+            if (_project?.Account?.Id == value.Account?.Id)
             {
               _projectSettings.MetricsGoalSetting = projectSettings.MetricsGoalSetting;
               _projectSettings.MetricsHiddenSetting = projectSettings.MetricsHiddenSetting;
             }
           }
           // After the settings are replaced, so the metrics' default goals land in the new ones.
-          CurrentProjectMetrics = ChameleonPlugIn.Instance.WebAppClient.Metrics.Where(o => o.AccountId == value.Account.Id).ToList();
+          CurrentProjectMetrics = ChameleonPlugIn.Instance.WebAppClient.Metrics.Where(o => o.AccountId == value.Account?.Id).ToList();
         }
         _project = value;
       }

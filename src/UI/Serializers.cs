@@ -93,9 +93,9 @@ namespace Chameleon.UI
 				CreatedAt = project.CreatedAt.ToString("s"),
 				ProjectState = project.ProjectState.ToString(),
 				Account = new {
-					project.Account.Id,
-					project.Account.Name,
-					IsTeam = project.Account.IsTeam
+					project.Account?.Id,
+					project.Account?.Name,
+					IsTeam = project.Account?.IsTeam
 				}
 			};
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Rhino;
 using Rhino.DocObjects;
 using Xunit;
@@ -130,6 +131,28 @@ namespace Chameleon.Tests
                 Assert.False(client.DataDownloaded);
                 Assert.NotNull(client.DataDownloadError);
                 Assert.Equal("Edited district", client.Projects.Single().Name);
+            });
+        }
+
+        // The chosen project is compared with the one the web app serves after a download: a building composition's order
+        // counts, and an account missing from the served accounts is compared as none; the served one is then taken.
+        [Theory]
+        [InlineData("^$", "", "IN_SYNC")]
+        [InlineData("\"accountId\": \"demo-account\"", "\"accountId\": \"another-account\"", "OUT_OF_SYNC")]
+        public void ADownloadComparesTheChosenProjectWithTheServedOne(string pattern, string replacement, string state)
+        {
+            var settings = PlugIn.DocumentSettingsHandler;
+            Host.NewProjectDocument();
+            var chosen = settings.CurrentProject;
+            WithData(d => Regex.Replace(d, pattern, replacement), () =>
+            {
+                chosen.UpdateProjectState();
+                Assert.Equal(state, chosen.ProjectState.ToString());
+
+                settings.CurrentProject = PlugIn.WebAppClient.Projects.Single();
+                settings.CurrentProject.UpdateProjectState();
+                Assert.Equal("IN_SYNC", settings.CurrentProject.ProjectState.ToString());
+                Assert.NotNull(UI.Serializers.ToJson(settings.CurrentProject));
             });
         }
 
