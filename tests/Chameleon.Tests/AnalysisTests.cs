@@ -139,6 +139,7 @@ namespace Chameleon.Tests
         [Theory]
         [InlineData("^$", "", "IN_SYNC")]
         [InlineData("\"accountId\": \"demo-account\"", "\"accountId\": \"another-account\"", "OUT_OF_SYNC")]
+        [InlineData("(\\{ \"categoryId\": \"c1000000-0000-4000-8000-000000000002\"[^}]*}),(\\s*)(\\{[^}]*})", "$3,$2$1", "OUT_OF_SYNC")]
         public void ADownloadComparesTheChosenProjectWithTheServedOne(string pattern, string replacement, string state)
         {
             var settings = PlugIn.DocumentSettingsHandler;

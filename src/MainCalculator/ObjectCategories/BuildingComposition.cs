@@ -53,7 +53,7 @@ namespace Chameleon.MainCalculator.ObjectCategories
         public bool IsSame(BuildingComposition other)
         {
             return CompositionItems.Count == other.CompositionItems.Count &&
-                CompositionItems.All(ci => other.CompositionItems.Any(oci => oci.IsSame(ci)));
+                CompositionItems.Select((ci, i) => other.CompositionItems[i].IsSame(ci)).All(same => same);
         }
 
         [JsonConstructor]
