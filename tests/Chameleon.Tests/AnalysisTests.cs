@@ -184,6 +184,20 @@ namespace Chameleon.Tests
             Assert.Equal(error, dwellings.ErrorMessage != null);
         }
 
+        // A value without default that an earlier calculation had is not taken again.
+        [Fact]
+        public void AFunctionCalculationLackingAValueWithoutDefaultGivesNaNAfterOneThatHadIt()
+        {
+            WithData(d => d.Replace("\"defaultValue\": 75", "\"defaultValue\": null"), () =>
+            {
+                var residential = PlugIn.WebAppClient.ObjectFunctions.Single(f => f.Identifier == "RESIDENTIAL");
+                Assert.Equal(7.5, residential.Calculate(new Dictionary<string, double?> { ["flat_size"] = 80 }, 600)[0].Result, 6);
+                var dwellings = residential.Calculate(new Dictionary<string, double?>(), 600)[0];
+                Assert.Equal(double.NaN, dwellings.Result);
+                Assert.NotNull(dwellings.ErrorMessage);
+            });
+        }
+
         [Fact]
         public void UncategorizedObjectsAreNotCountedAndInvalidGeometryGivesErrors()
         {

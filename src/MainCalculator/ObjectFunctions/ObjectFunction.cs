@@ -124,11 +124,13 @@ namespace Chameleon.MainCalculator.ObjectFunctions
                         }
                         else
                         {
-                            // Missing names are collected but not reported; evaluation then fails
-                            // on the unbound name and the catch turns that into a NaN result.
+                            // Missing names are collected and reported before evaluation, as a value
+                            // bound on an earlier call stays on the reused expression; the catch
+                            // turns that into a NaN result.
                             missingVariables.Add(identifier);
                         }
                     }
+                    if (missingVariables.Any()) throw new Exception($"Missing value of {string.Join(", ", missingVariables)}");
 
                     return new FunctionCalculationResult
                     {
