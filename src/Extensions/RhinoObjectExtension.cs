@@ -102,7 +102,7 @@ namespace Chameleon.Extensions
             {
                 // A match needs both the same name and the same parent, so equal names under
                 // different parents stay distinct.
-                var existingLayer = rhinoDoc.Layers.FirstOrDefault(l => l.Name == layer.Name && l.ParentLayerId == layer.ParentLayerId);
+                var existingLayer = rhinoDoc.Layers.FirstOrDefault(l => !l.IsDeleted && l.Name == layer.Name && l.ParentLayerId == layer.ParentLayerId);
 
                 if (existingLayer != null)
                     return existingLayer;

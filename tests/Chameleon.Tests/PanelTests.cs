@@ -193,6 +193,7 @@ namespace Chameleon.Tests
             Assert.Equal(housing.Id, (Guid)State(v)["selectedLayerId"]);
 
             Host.PlugIn.DocumentSettingsHandler.ProjectSettings.CategoryLayerAssignment = new Dictionary<Guid, Guid>();
+            Assert.True(doc.Layers.Delete(doc.Layer("Parking"), true));
             Act(v, "initializeLayers");
             var parking = State(v)["selectedProject"]["SimpleCategories"].Single(c => (string)c["Name"] == "Parking");
             Assert.Equal("Parking", doc.Layers.FindId((Guid)parking["SelectedLayerId"]).Name);
