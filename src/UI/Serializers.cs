@@ -25,7 +25,7 @@ namespace Chameleon.UI
 			var categoryLayer = ChameleonPlugIn.Instance.DocumentSettingsHandler.GetObjectCategoryLayer(category.Id);
 
 			// If it's a building category, the category color is the buildings color
-			var color = category.ObjectFunction.Equals(ObjectFunction.BuildingsFunction) ?
+			var color = category.ObjectFunction?.Equals(ObjectFunction.BuildingsFunction) == true ?
 				DataObjects.Constants.BUILDINGS_COLOR : categoryLayer?.Color;
 
 			return new

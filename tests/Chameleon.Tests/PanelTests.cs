@@ -207,6 +207,17 @@ namespace Chameleon.Tests
             Assert.Empty(Host.PlugIn.PlugInSettingsHandler.CollapsedSections);
         }
 
+        // A category whose function is not set yet is still sent to the view.
+        [Fact]
+        public void AnIncompleteCategoryIsSerializedForTheView()
+        {
+            Host.NewProjectDocument();
+            var draft = JsonConvert.DeserializeObject<MainCalculator.ObjectCategories.SimpleCategory>("{\"Name\":\"Draft\"}");
+            var json = JObject.FromObject(UI.Serializers.ToJson(draft));
+            Assert.Equal("Draft", (string)json["Name"]);
+            Assert.Equal(JTokenType.Null, json["ObjectFunctionName"].Type);
+        }
+
         [Fact]
         public void MetricsPanelChoosesEnabledMetricsAndEditsGoals()
         {
