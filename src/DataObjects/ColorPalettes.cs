@@ -78,17 +78,17 @@ namespace Chameleon.DataObjects
         /// System.Drawing.Color. The two types are not interchangeable without conversion.
         /// </summary>
         public static List<Color> Neons = new List<Color> {
-            Color.FromArgb(255,   5, 223, 215),
-            Color.FromArgb(255, 163, 247, 191),
-            Color.FromArgb(255, 250,  38, 160),
-            Color.FromArgb(255, 255, 245, 145),
-            Color.FromArgb(255,  48,  35, 135),
-            Color.FromArgb(255, 250,  38, 160),
-            Color.FromArgb(255,   5, 223, 215),
-            Color.FromArgb(255, 163, 247, 191),
-            Color.FromArgb(255, 250,  38, 160),
-            Color.FromArgb(255, 255, 245, 145),
-            Color.FromArgb(255,  48,  35, 135),
+            Color.FromArgb(  5, 223, 215, 255),
+            Color.FromArgb(163, 247, 191, 255),
+            Color.FromArgb(250,  38, 160, 255),
+            Color.FromArgb(255, 245, 145, 255),
+            Color.FromArgb( 48,  35, 135, 255),
+            Color.FromArgb(250,  38, 160, 255),
+            Color.FromArgb(  5, 223, 215, 255),
+            Color.FromArgb(163, 247, 191, 255),
+            Color.FromArgb(250,  38, 160, 255),
+            Color.FromArgb(255, 245, 145, 255),
+            Color.FromArgb( 48,  35, 135, 255),
         };
 
         /// <summary>

@@ -198,6 +198,16 @@ namespace Chameleon.Tests
             });
         }
 
+        // The Eto palette holds the same opaque neons as the System.Drawing one.
+        [Fact]
+        public void TheEtoNeonsAreTheCategoryNeons()
+        {
+            var palettes = typeof(ChameleonPlugIn).Assembly.GetType("Chameleon.DataObjects.ColorPalettes");
+            var neons = (List<Eto.Drawing.Color>)palettes.GetField("Neons").GetValue(null);
+            var categories = (List<System.Drawing.Color>)palettes.GetField("Categories").GetValue(null);
+            Assert.Equal(categories.Select(c => c.ToArgb()), neons.Select(c => c.ToArgb()));
+        }
+
         [Fact]
         public void UncategorizedObjectsAreNotCountedAndInvalidGeometryGivesErrors()
         {
