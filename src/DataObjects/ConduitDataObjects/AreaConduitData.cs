@@ -71,6 +71,6 @@ public class AreaConduitData: IDisplayable
 	
 	public void Transform(Transform transform)
 	{
-		_displayedObject.Transform(transform);
+		_displayedObject?.Transform(transform);
 	}
 }
