@@ -29,6 +29,7 @@ namespace ChameleonRhino.UI {
             var gr = new Graphics(bm);
             gr.Clear(color);
             gr.Flush();
+            gr.Dispose();
 
             return bm;
 
