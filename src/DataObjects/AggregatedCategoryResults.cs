@@ -106,12 +106,11 @@ public class AggregatedCategoryResults()
 		ObjectsCount += aggregatedResults.ObjectsCount;
 		InvalidObjectsCount += aggregatedResults.InvalidObjectsCount;
 		
-		// TmpFloorArea is not carried over here, so merged totals hold only the footprint part of
-		// building results.
 		foreach (var (category, categoryResults) in aggregatedResults.CategoryResults)
 		{
 			var categoryCalculations = GetCategoryCalculations(category);
 			categoryCalculations.Area += categoryResults.Area;
+			categoryCalculations.TmpFloorArea += categoryResults.TmpFloorArea;
 			foreach (var (exp, result) in categoryResults.Calculations)
 			{
 				categoryCalculations.AddCalculationResult(exp, result);
@@ -122,6 +121,7 @@ public class AggregatedCategoryResults()
 		{
 			var functionCalculations = GetFunctionCalculations(objectFunction);
 			functionCalculations.Area += functionResults.Area;
+			functionCalculations.TmpFloorArea += functionResults.TmpFloorArea;
 			
 			foreach (var (exp, result) in functionResults.Calculations)
 			{
