@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Rhino;
 using Rhino.DocObjects;
 using Xunit;
@@ -133,6 +134,29 @@ namespace Chameleon.Tests
             });
         }
 
+        // The chosen project is compared with the one the web app serves after a download: a building composition's order
+        // counts, and an account missing from the served accounts is compared as none; the served one is then taken.
+        [Theory]
+        [InlineData("^$", "", "IN_SYNC")]
+        [InlineData("\"accountId\": \"demo-account\"", "\"accountId\": \"another-account\"", "OUT_OF_SYNC")]
+        [InlineData("(\\{ \"categoryId\": \"c1000000-0000-4000-8000-000000000002\"[^}]*}),(\\s*)(\\{[^}]*})", "$3,$2$1", "OUT_OF_SYNC")]
+        public void ADownloadComparesTheChosenProjectWithTheServedOne(string pattern, string replacement, string state)
+        {
+            var settings = PlugIn.DocumentSettingsHandler;
+            Host.NewProjectDocument();
+            var chosen = settings.CurrentProject;
+            WithData(d => Regex.Replace(d, pattern, replacement), () =>
+            {
+                chosen.UpdateProjectState();
+                Assert.Equal(state, chosen.ProjectState.ToString());
+
+                settings.CurrentProject = PlugIn.WebAppClient.Projects.Single();
+                settings.CurrentProject.UpdateProjectState();
+                Assert.Equal("IN_SYNC", settings.CurrentProject.ProjectState.ToString());
+                Assert.NotNull(UI.Serializers.ToJson(settings.CurrentProject));
+            });
+        }
+
         [Fact]
         public void WithoutALicenceIdlePublishesNoAnalysis()
         {
@@ -158,6 +182,30 @@ namespace Chameleon.Tests
             var dwellings = residential.Calculate(new Dictionary<string, double?> { ["flat_size"] = flatSize }, 600)[0];
             Assert.Equal(expected, dwellings.Result, 6);
             Assert.Equal(error, dwellings.ErrorMessage != null);
+        }
+
+        // A value without default that an earlier calculation had is not taken again.
+        [Fact]
+        public void AFunctionCalculationLackingAValueWithoutDefaultGivesNaNAfterOneThatHadIt()
+        {
+            WithData(d => d.Replace("\"defaultValue\": 75", "\"defaultValue\": null"), () =>
+            {
+                var residential = PlugIn.WebAppClient.ObjectFunctions.Single(f => f.Identifier == "RESIDENTIAL");
+                Assert.Equal(7.5, residential.Calculate(new Dictionary<string, double?> { ["flat_size"] = 80 }, 600)[0].Result, 6);
+                var dwellings = residential.Calculate(new Dictionary<string, double?>(), 600)[0];
+                Assert.Equal(double.NaN, dwellings.Result);
+                Assert.NotNull(dwellings.ErrorMessage);
+            });
+        }
+
+        // The Eto palette holds the same opaque neons as the System.Drawing one.
+        [Fact]
+        public void TheEtoNeonsAreTheCategoryNeons()
+        {
+            var palettes = typeof(ChameleonPlugIn).Assembly.GetType("Chameleon.DataObjects.ColorPalettes");
+            var neons = (List<Eto.Drawing.Color>)palettes.GetField("Neons").GetValue(null);
+            var categories = (List<System.Drawing.Color>)palettes.GetField("Categories").GetValue(null);
+            Assert.Equal(categories.Select(c => c.ToArgb()), neons.Select(c => c.ToArgb()));
         }
 
         [Fact]

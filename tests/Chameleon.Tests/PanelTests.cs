@@ -79,6 +79,11 @@ namespace Chameleon.Tests
             var loaded = Loaded(HeadlessPlatform.Html(v));
             Assert.Equal(JTokenType.Null, loaded["selectedProject"].Type);
             Assert.True((bool)loaded["isLicensed"]);
+            // A sync with no project chosen yet is done with, so the next action runs.
+            var mine = doc.Layers[doc.Layers.Add(new Layer { Name = "Mine" })];
+            Act(v, "syncWebAppData/true");
+            Act(v, "selectLayer/" + mine.Id);
+            Assert.Equal(mine.Id, doc.Layers.CurrentLayer.Id);
 
             var project = Host.PlugIn.WebAppClient.Projects[0];
             Answer("save", new { selectedProjectId = project.Id, createLayers = true, doNotShowAgain = false });
@@ -188,6 +193,7 @@ namespace Chameleon.Tests
             Assert.Equal(housing.Id, (Guid)State(v)["selectedLayerId"]);
 
             Host.PlugIn.DocumentSettingsHandler.ProjectSettings.CategoryLayerAssignment = new Dictionary<Guid, Guid>();
+            Assert.True(doc.Layers.Delete(doc.Layer("Parking"), true));
             Act(v, "initializeLayers");
             var parking = State(v)["selectedProject"]["SimpleCategories"].Single(c => (string)c["Name"] == "Parking");
             Assert.Equal("Parking", doc.Layers.FindId((Guid)parking["SelectedLayerId"]).Name);
@@ -199,6 +205,17 @@ namespace Chameleon.Tests
             Assert.Contains("col = {\"layers\":true}", HeadlessPlatform.Html(View(Open<MetricsPanel>(doc))));
             Act(v, "persistCollapsed/layers/false");
             Assert.Empty(Host.PlugIn.PlugInSettingsHandler.CollapsedSections);
+        }
+
+        // A category whose function is not set yet is still sent to the view.
+        [Fact]
+        public void AnIncompleteCategoryIsSerializedForTheView()
+        {
+            Host.NewProjectDocument();
+            var draft = JsonConvert.DeserializeObject<MainCalculator.ObjectCategories.SimpleCategory>("{\"Name\":\"Draft\"}");
+            var json = JObject.FromObject(UI.Serializers.ToJson(draft));
+            Assert.Equal("Draft", (string)json["Name"]);
+            Assert.Equal(JTokenType.Null, json["ObjectFunctionName"].Type);
         }
 
         [Fact]
