@@ -69,7 +69,8 @@ namespace Chameleon.Export
                 var sanctionResults = section.GetSectorCalculatedResults(sectorResult);
                 if (sanctionResults != null)
                 {
-                    sectorResultExport.Add(sanctionResults.Area.ToNumberString());
+                    if (section.Type != ObjectDimension.Point)
+                        sectorResultExport.Add(sanctionResults.Area.ToNumberString());
                     foreach (var calculation in sanctionResults.Calculations)
                     {
                         sectorResultExport.Add(calculation.Value.ToNumberString());
@@ -79,7 +80,8 @@ namespace Chameleon.Export
                 {
                     // The "-" placeholders keep the same number of rows as a section that has
                     // results, so the columns stay aligned.
-                    sectorResultExport.Add("-");
+                    if (section.Type != ObjectDimension.Point)
+                        sectorResultExport.Add("-");
                     foreach (var calculation in section.SectionFunctionCalculations.Calculations)
                     {
                         sectorResultExport.Add("-");

@@ -62,9 +62,9 @@ namespace Chameleon.Export
 
 
         /// <summary>
-        /// Each item adds a blank spacer cell, an area cell and one cell per calculation. A section
-        /// with no result for an item gets "-" in each of those cells, so rows stay aligned with
-        /// the description column.
+        /// Each item adds a blank spacer cell, an area cell (none for a Point item) and one cell per
+        /// calculation. A section with no result for an item gets "-" in each of those cells, so
+        /// rows stay aligned with the description column.
         /// </summary>
         private static List<object> GetSectorExportResult(NumericSectionIterator sectionResults,  List<NumericSectionIteratorItem> allItems)
         {
@@ -83,7 +83,8 @@ namespace Chameleon.Export
 
                 if (itemCalcResults != null)
                 {
-                    exportRow.Add(itemCalcResults.Area.ToNumberString());
+                    if (sectorItem.Type != ObjectDimension.Point)
+                        exportRow.Add(itemCalcResults.Area.ToNumberString());
 
                     foreach (var item in itemCalcResults.Calculations)
                     {
@@ -92,7 +93,8 @@ namespace Chameleon.Export
                 }
                 else
                 {
-                    exportRow.Add("-");
+                    if (sectorItem.Type != ObjectDimension.Point)
+                        exportRow.Add("-");
                     foreach (var item in sectorItem.SectionFunctionCalculations.Calculations)
                     {
                         exportRow.Add("-");
@@ -104,8 +106,8 @@ namespace Chameleon.Export
         }
 
         /// <summary>
-        /// Point items add no area label here, while the sector column always adds an area cell.
-        /// The column counts then differ for Point items.
+        /// Point items add no area label here, and the sector columns add no area cell for them
+        /// either, so the column counts match.
         /// </summary>
         private static List<object> GetDescriptionColumn(List<NumericSectionIteratorItem> allItems)
         {

@@ -3,7 +3,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using Chameleon.DataObjects;
+using Chameleon.Export;
+using Chameleon.MainCalculator.ObjectFunctions;
+using Chameleon.WebAppClient.VersonedDataObjects;
 using Microsoft.Office.Interop.Excel;
+using Newtonsoft.Json;
 using OfficeOpenXml;
 using Rhino;
 using Xunit;
@@ -70,6 +75,31 @@ namespace Chameleon.Tests
             Until(() => (double)At("Results per function", 5, 2) == 140);
             Settings.ExcelExportEnabled = false;
             Assert.Equal(140.0, At("Results per function", 5, 2));
+        }
+
+        // A point function has no area: no area row under its name, in the labels and in the values alike.
+        [Fact]
+        public void APointFunctionsCalculationsStayOnTheirOwnRows()
+        {
+            var trees = new ObjectFunction(JsonConvert.DeserializeObject<ObjectFunctionV1>(
+                "{'id':'a1000000-0000-4000-8000-000000000009','name':'Trees','type':'Point','color':'#5CB85C','identifier':'TREES','variables':[]," +
+                "'calculations':[{'id':'a9200000-0000-4000-8000-000000000001','name':'Trees planted','identifier':'trees','expression':'1'}]}"));
+            var residential = Host.PlugIn.WebAppClient.ObjectFunctions.Single(f => f.Identifier == "RESIDENTIAL");
+            var results = new AnalyzerResults();
+            results.GetTotalResults().FunctionResults[residential] = new FunctionCalculations { Area = 700 };
+            results.GetTotalResults().FunctionResults[trees] = new FunctionCalculations();
+            results.GetTotalResults().FunctionResults[trees].AddCalculationResult(trees.Calculations[0], 12);
+
+            var numeric = new Worksheet();
+            NumericResultsSheetExporter.ExportSheet(numeric, ExportTask.FromAnalyzerResult(results).NumericFunction);
+            var sections = new Worksheet();
+            ExcelSheetExporter.ExportSheet(sections, results, SectionIterator.FromFunctionAggregationResults(results));
+            foreach (var sheet in new[] { numeric, sections })
+            {
+                object[] Rows(int column) => Enumerable.Range(4, 4).Select(r => (object)((dynamic)sheet).Cells[r, column].Value2).ToArray();
+                Assert.Equal(new object[] { "Residential", "Floor area", "Trees", "Trees planted" }, Rows(1));
+                Assert.Equal(new object[] { null, 700.0, null, 12.0 }, Rows(2));
+            }
         }
 
         [Fact]
