@@ -341,12 +341,18 @@ namespace Chameleon
                 }
                 catch (Exception e) {
                     // On failure the workbook is closed and set to null, so later tasks are not
-                    // exported until the workbook is opened again.
-                    if (_excel != null) {
-                        _excel.ScreenUpdating = true;
-                        _excel.DisplayAlerts = true;
+                    // exported until the workbook is opened again; Excel or the workbook may be
+                    // gone already, so this must not throw off the thread.
+                    try {
+                        if (_excel != null) {
+                            _excel.ScreenUpdating = true;
+                            _excel.DisplayAlerts = true;
+                        }
+                        CloseWorkbook();
                     }
-                    CloseWorkbook();
+                    catch (Exception) {
+                        _workBook = null;
+                    }
                     log.Error("Excel export failed", e);
                 }
             }

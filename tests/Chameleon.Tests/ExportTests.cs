@@ -23,6 +23,21 @@ namespace Chameleon.Tests
         static object Exporter(string field) =>
             typeof(ChameleonExporter).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Host.PlugIn.Exporter);
 
+        static void Set(string field, object value) =>
+            typeof(ChameleonExporter).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Host.PlugIn.Exporter, value);
+
+        // Hands a task to the exporter thread as ExportAnalysis does, and waits until the thread takes it up.
+        static void Post(ExportTask task)
+        {
+            var exporterLock = Exporter("_lock");
+            lock (exporterLock)
+            {
+                Set("_currentExportTask", task);
+                Monitor.Pulse(exporterLock);
+            }
+            Until(() => Exporter("_currentExportTask") == null);
+        }
+
         static object At(string sheet, int row, int column) => ((dynamic)((Workbook)Exporter("_workBook")).Sheets[sheet]).Cells[row, column].Value2;
 
         static object[] Column(string sheet, int column, int rows) => Enumerable.Range(1, rows).Select(r => At(sheet, r, column)).ToArray();
@@ -75,6 +90,27 @@ namespace Chameleon.Tests
             Until(() => (double)At("Results per function", 5, 2) == 140);
             Settings.ExcelExportEnabled = false;
             Assert.Equal(140.0, At("Results per function", 5, 2));
+        }
+
+        [Fact]
+        public void AnExportThatFindsTheWorkbookGoneFailsOnItsOwnAndLaterExportsStillRun()
+        {
+            var doc = Host.NewProjectDocument();
+            Settings.ExcelExportEnabled = true;
+            RhinoApp.RunScript("chameleonpenexcel", false);
+            // The exporter takes up a task with the workbook gone, as after a failed export with the next task waiting.
+            Set("_workBook", null);
+            Post(ExportTask.FromAnalyzerResult(Host.PlugIn.CurrentAnalysisResult));
+            // A task taken up with export off is skipped, once the failed one is done.
+            Settings.ExcelExportEnabled = false;
+            Post(ExportTask.FromAnalyzerResult(Host.PlugIn.CurrentAnalysisResult));
+
+            Settings.ExcelExportEnabled = true;
+            doc.AddBox("Housing", 0, 0, 10, 10, 6);
+            Host.Idle();
+            Until(() => (double)At("Results per function", 5, 2) == 200);
+            Settings.ExcelExportEnabled = false;
+            Assert.Equal(200.0, At("Results per function", 5, 2));
         }
 
         // A point function has no area: no area row under its name, in the labels and in the values alike.
