@@ -228,8 +228,12 @@ namespace Chameleon
                     // Alerts are off so an existing xlsx is overwritten without a prompt that
                     // would block the call.
                     _excel.DisplayAlerts = false;
-                    _workBook.SaveCopyAs(fileName);
-                    _excel.DisplayAlerts = true;
+                    try {
+                        _workBook.SaveCopyAs(fileName);
+                    }
+                    finally {
+                        _excel.DisplayAlerts = true;
+                    }
                     RhinoConsoleLogger.LogToUser("Excel file saved");
                 }
                 catch (Exception e) {
