@@ -266,7 +266,7 @@ namespace Chameleon
             // rather than reusing the last level's card.
             tutorialCardTex = null;
 
-            Texture2D gradTex2 = textureManager.Get("background-plain");
+            Texture2D plainTex = textureManager.Get("background-plain");
             Texture2D paintingShadowTex = textureManager.Get("missingpainting-shadow");
             // currentLevel is set before parsing so a Lose reloads this level; nextLevel is only
             // changed if the file has a nextLevel element, otherwise the old value stays.
@@ -294,7 +294,7 @@ namespace Chameleon
                             BackgroundArea bgA = new BackgroundArea(this,
                                 textureManager.Get(reader.GetAttribute("tex")),
                                 getAttributeRect(reader),
-                                gradTex2);
+                                plainTex);
                             backgrounds.Add(bgA);
                             break;
                         case "player":
@@ -313,12 +313,12 @@ namespace Chameleon
                             break;
                         case "guard":
                             Guard guard = new Guard("popo", this, getAttributePosition(reader));
-                            string patrolMin = reader.GetAttribute("radius");
-                            if (patrolMin != null)
+                            string guardRadius = reader.GetAttribute("radius");
+                            if (guardRadius != null)
                             {
                                 // Without a radius attribute the guard keeps the Person default
                                 // patrolRadius of 100.
-                                guard.patrolRadius = Convert.ToInt32(patrolMin);
+                                guard.patrolRadius = Convert.ToInt32(guardRadius);
                             }
                             guard.loadAnimations();
                             guards.Add(guard);
@@ -326,28 +326,28 @@ namespace Chameleon
                             break;
                         case "flashguard":
                             FlashlightGuard fguard = new FlashlightGuard("copper", this, getAttributePosition(reader));
-                            string patrolMin2 = reader.GetAttribute("radius");
-                            if (patrolMin2 != null)
+                            string fguardRadius = reader.GetAttribute("radius");
+                            if (fguardRadius != null)
                             {
-                                fguard.patrolRadius = Convert.ToInt32(patrolMin2);
+                                fguard.patrolRadius = Convert.ToInt32(fguardRadius);
                             }
                             fguard.loadAnimations();
                             guards.Add(fguard);
                             Components.Add(fguard);
                             break;
                         case "elevator":
-                            Elevator EL = new Elevator("elevator", this, getAttributePosition(reader));
-                            EL.name = reader.GetAttribute("name");
-                            EL.target = reader.GetAttribute("target");
-                            EL.loadAnimations();
-                            elevators.Add(EL);
+                            Elevator elevator = new Elevator("elevator", this, getAttributePosition(reader));
+                            elevator.name = reader.GetAttribute("name");
+                            elevator.target = reader.GetAttribute("target");
+                            elevator.loadAnimations();
+                            elevators.Add(elevator);
                             break;
                         case "painting":
-                            Painting p = new Painting(this,
+                            Painting painting = new Painting(this,
                                 textureManager.Get("Paintings/Painting_"+ reader.GetAttribute("tex")),
                             getAttributePosition(reader),
                             paintingShadowTex);
-                            paintings.Add(p);
+                            paintings.Add(painting);
                             break;
                         case "nextLevel":
                             nextLevel = reader.GetAttribute("name");
@@ -357,12 +357,12 @@ namespace Chameleon
                                 nextLevel = null;
                             break;
                         case "switch":
-                            CamSwitch cs = new CamSwitch(this, getAttributePosition(reader));
-                            cs.cameras = reader.GetAttribute("cameras");
-                            cs.cameras2 = reader.GetAttribute("cameras2");
-                            cs.loadTextures();
-                            camSwitches.Add(cs);
-                            Components.Add(cs);
+                            CamSwitch camSwitch = new CamSwitch(this, getAttributePosition(reader));
+                            camSwitch.cameras = reader.GetAttribute("cameras");
+                            camSwitch.cameras2 = reader.GetAttribute("cameras2");
+                            camSwitch.loadTextures();
+                            camSwitches.Add(camSwitch);
+                            Components.Add(camSwitch);
                             break;
                         case "camera":
                             Camera cam = new Camera(this, getAttributePosition(reader));
@@ -442,12 +442,12 @@ namespace Chameleon
             // The player is updated directly rather than as a component; base.Update below runs
             // the guards, switches and cameras added in LoadLevel.
             player.Update(gameTime);
-            Rectangle playerPosition = player.Rect;
+            Rectangle playerRect = player.Rect;
             foreach (Painting i in paintings)
             {
                 // Every painting touched this frame is taken, so overlapping paintings are all
                 // taken at once.
-                if (playerPosition.Intersects(i.Rect))
+                if (playerRect.Intersects(i.Rect))
                 {
                     i.Take();
                 }
