@@ -7,7 +7,7 @@ namespace Chameleon.Physics
     public class Painting
     {
         /// <summary>
-        /// Width and height document the 120 by 120 grab area used by Rect.
+        /// Width and height of the grab area, Rect, centred on the painting.
         /// </summary>
         protected const int width = 120, height = 120;
 
@@ -27,9 +27,9 @@ namespace Chameleon.Physics
             get
             {
                 return new Rectangle(
-                    (int)(position.X - 60),
-                    (int)(position.Y - 60),
-                    120, 120
+                    (int)(position.X - width / 2),
+                    (int)(position.Y - height / 2),
+                    width, height
                 );
             }
         }
