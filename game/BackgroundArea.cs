@@ -38,7 +38,7 @@ namespace Chameleon
             if (texture == null)
                 return;
 
-            // Wrap must be set before Draw, since the rectangle can run past the texture's edge.
+            // The batch samples with Wrap, since the rectangle can run past the texture's edge.
             Vector2 drawLocation = new Vector2(bounds.X - cameraOffset.X, bounds.Y - cameraOffset.Y);
             // The source rectangle is the area's own size, not the texture's; with wrap addressing
             // a texture smaller than the area repeats to fill it.
