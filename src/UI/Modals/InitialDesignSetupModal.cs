@@ -83,12 +83,12 @@ namespace Chameleon.UI.Modals
         {
           // Rebuilds the web app path from the remaining segments and keeps the fragment, e.g.
           // "action:openWeb/projects/5#goals" opens ChameleonWebUrl + "projects/5#goals".
-          string path2 = string.Join("/", rest.ToArray());
+          string webAppPath = string.Join("/", rest.ToArray());
           if (!String.IsNullOrEmpty(e.Uri.Fragment))
           {
-            path2 += e.Uri.Fragment;
+            webAppPath += e.Uri.Fragment;
           }
-          WebAppClient.WebAppClient.OpenBrowser(WebAppClient.WebAppClient.ChameleonWebUrl + path2); 
+          WebAppClient.WebAppClient.OpenBrowser(WebAppClient.WebAppClient.ChameleonWebUrl + webAppPath); 
         }
       }
     }

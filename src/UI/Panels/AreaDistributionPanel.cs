@@ -88,9 +88,9 @@ namespace Chameleon.UI.Panels
             {
                 resType = "OBJECTS";
 
-                foreach (var obcjet in objectsResults)
+                foreach (var objectResult in objectsResults)
                 {
-                    res.AddToResults(obcjet);
+                    res.AddToResults(objectResult);
                 }
             }
             else

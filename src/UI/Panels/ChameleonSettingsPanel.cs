@@ -100,13 +100,13 @@ namespace Chameleon.UI.Panels
             if (actionType == "syncWebAppData") _syncWebAppData = bool.Parse(actionParams[0]);
             if (actionType == "setDisplayFloors" || actionType == "setDisplayObjectInfo" || actionType == "setDisplayErrors" || actionType == "setExcelExportEnabled" || actionType == "setOpenExcelOnLoad" || actionType == "setOpenDesignSetupModal")
             {
-                Boolean BoolParam1 = Boolean.Parse(actionParams[0]);
-                if (actionType == "setDisplayFloors") ChameleonPlugIn.Instance.PlugInSettingsHandler.DisplayFloors = BoolParam1;
-                if (actionType == "setDisplayObjectInfo") ChameleonPlugIn.Instance.PlugInSettingsHandler.DisplayObjectInfo = BoolParam1;
-                if (actionType == "setDisplayErrors") ChameleonPlugIn.Instance.PlugInSettingsHandler.DisplayErrors = BoolParam1;
-                if (actionType == "setExcelExportEnabled") ChameleonPlugIn.Instance.PlugInSettingsHandler.ExcelExportEnabled = BoolParam1;
-                if (actionType == "setOpenExcelOnLoad") ChameleonPlugIn.Instance.PlugInSettingsHandler.OpenExcelOnLoad = BoolParam1;
-                if (actionType == "setOpenDesignSetupModal") ChameleonPlugIn.Instance.PlugInSettingsHandler.OpenDesignInitModal = BoolParam1;
+                Boolean enabled = Boolean.Parse(actionParams[0]);
+                if (actionType == "setDisplayFloors") ChameleonPlugIn.Instance.PlugInSettingsHandler.DisplayFloors = enabled;
+                if (actionType == "setDisplayObjectInfo") ChameleonPlugIn.Instance.PlugInSettingsHandler.DisplayObjectInfo = enabled;
+                if (actionType == "setDisplayErrors") ChameleonPlugIn.Instance.PlugInSettingsHandler.DisplayErrors = enabled;
+                if (actionType == "setExcelExportEnabled") ChameleonPlugIn.Instance.PlugInSettingsHandler.ExcelExportEnabled = enabled;
+                if (actionType == "setOpenExcelOnLoad") ChameleonPlugIn.Instance.PlugInSettingsHandler.OpenExcelOnLoad = enabled;
+                if (actionType == "setOpenDesignSetupModal") ChameleonPlugIn.Instance.PlugInSettingsHandler.OpenDesignInitModal = enabled;
                 // The page is reloaded and the viewports redrawn so both the panel and the model
                 // display show the new setting.
                 UpdateContentOnDocumentLoaded();
@@ -114,15 +114,15 @@ namespace Chameleon.UI.Panels
             }
             if (actionType == "setVisualizationOpacity")
             {
-                Int32 IntParam1 = Int32.Parse(actionParams[0]);
-                ChameleonPlugIn.Instance.PlugInSettingsHandler.FloorOpacity = IntParam1;
+                Int32 opacity = Int32.Parse(actionParams[0]);
+                ChameleonPlugIn.Instance.PlugInSettingsHandler.FloorOpacity = opacity;
                 UpdateContentOnDocumentLoaded();
                 RedrawViewsOnDocumentLoaded();
             }
             if (actionType == "setGroupByFunction")
             {
-                Boolean BoolParam1 = Boolean.Parse(actionParams[0]);
-                ChameleonPlugIn.Instance.PlugInSettingsHandler.GroupResultsByFunction = BoolParam1;
+                Boolean groupByFunction = Boolean.Parse(actionParams[0]);
+                ChameleonPlugIn.Instance.PlugInSettingsHandler.GroupResultsByFunction = groupByFunction;
                 UpdateContentOnDocumentLoaded();
                 // Grouping changes the computed results themselves, so the analysis is re-run in
                 // the loaded step rather than just redrawn.

@@ -72,7 +72,7 @@ namespace Chameleon.UI.Panels.Abstraction
             // Objects without a current calculation are skipped, as with sectors.
             return ChameleonPlugIn.Instance.ViewPanelsSelectionHandler.SelectedOtherObjects.Select(
                 rhinoObject => ChameleonPlugIn.Instance.GetCurrentObjectCalculation(rhinoObject.Id)
-            ).Where(sectorResult => sectorResult != null).ToList();
+            ).Where(objectResult => objectResult != null).ToList();
         }
         
     }
