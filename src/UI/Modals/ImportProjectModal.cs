@@ -75,7 +75,6 @@ namespace Chameleon.UI.Modals
                 e.Cancel = true;
                 var uriSegments = e.Uri.Segments.Select(o => o.Replace("/", "")).ToList();
                 var command = uriSegments[0];
-                var data = uriSegments.Skip(1).ToList();
 
                 if (command == "save")
                 {

@@ -82,7 +82,6 @@ namespace Chameleon.UI.Modals
                 // segment names the command.
                 var uriSegments = e.Uri.Segments.Select(o => o.Replace("/", "")).ToList();
                 var command = uriSegments[0];
-                var data = uriSegments.Skip(1).ToList();
 
                 if (command == "save")
                 {

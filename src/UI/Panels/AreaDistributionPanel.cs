@@ -127,8 +127,7 @@ namespace Chameleon.UI.Panels
                         .LandUseItemsFromFunctionResults(res))
                 };
 
-            var state = JsonConvert.SerializeObject(data);
-            return state;
+            return JsonConvert.SerializeObject(data);
         }
     }
 }

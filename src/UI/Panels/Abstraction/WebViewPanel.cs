@@ -187,7 +187,7 @@ namespace Chameleon.UI.Panels.Abstraction
                 string state = GetState();
                 
                 // Call the Javascript function in the web page
-                var executeScript = panelWebView.ExecuteScript($"return document.updateContent({Newtonsoft.Json.JsonConvert.SerializeObject(state)});");
+                panelWebView.ExecuteScript($"return document.updateContent({Newtonsoft.Json.JsonConvert.SerializeObject(state)});");
             }
             else
             {
