@@ -13,7 +13,7 @@ using Rhino.DocObjects;
 namespace Chameleon.UI.Modals;
 
 /// <summary>
-/// Dialog that renames a sector both on the Rhino object and in ChameleonHandler.
+/// Dialog that renames a sector both on the Rhino object and in the cached sector result.
 /// </summary>
 public class ChangeSectorNameModal : Dialog {
     public ChangeSectorNameModal(RhinoObject obj) {

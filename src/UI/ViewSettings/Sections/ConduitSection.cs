@@ -8,7 +8,7 @@ namespace Chameleon.UI.ViewSettings.Sections
 {
     /// <summary>
     /// Toggles for each overlay plus an opacity slider. Every change is written straight to
-    /// ViewSettingsHandler, with no apply step.
+    /// the plug-in's settings handlers, with no apply step.
     /// </summary>
     public class ConduitSection : Section
     {
