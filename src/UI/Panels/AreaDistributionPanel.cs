@@ -88,9 +88,9 @@ namespace Chameleon.UI.Panels
             {
                 resType = "OBJECTS";
 
-                foreach (var obcjet in objectsResults)
+                foreach (var objectResult in objectsResults)
                 {
-                    res.AddToResults(obcjet);
+                    res.AddToResults(objectResult);
                 }
             }
             else
@@ -127,8 +127,7 @@ namespace Chameleon.UI.Panels
                         .LandUseItemsFromFunctionResults(res))
                 };
 
-            var state = JsonConvert.SerializeObject(data);
-            return state;
+            return JsonConvert.SerializeObject(data);
         }
     }
 }
