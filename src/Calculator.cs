@@ -98,8 +98,8 @@ namespace Chameleon
             }
             else if (rhinoObject.ObjectType == ObjectType.Mesh)
             {
-                var mesh = Intersection.MeshPlane((Mesh) rhinoObject.Geometry, plane);
-                return mesh?.Select(p => p.ToNurbsCurve()).ToList();
+                var sections = Intersection.MeshPlane((Mesh) rhinoObject.Geometry, plane);
+                return sections?.Select(p => p.ToNurbsCurve()).ToList();
 
             }
             else

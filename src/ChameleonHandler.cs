@@ -143,17 +143,17 @@ namespace Chameleon
             if (e.ObjectCount == 0) return;
             foreach (var o in e.Objects)
             {
-                IDisplayable cd = PlugIn.GetCurrentConduitData(o.Id);
+                IDisplayable conduitData = PlugIn.GetCurrentConduitData(o.Id);
                 // Display data follows the transform at once, except for moves that change height.
-                if (cd != null && !e.Transform.IsHeightBeingChanged())
+                if (conduitData != null && !e.Transform.IsHeightBeingChanged())
                 {
                     PlugIn.CurrentConduitData[o.Id].Transform(e.Transform);
                 }
 
-                var cc = PlugIn.GetCurrentCalculation(o.Id);
-                if (cc != null)
+                var calculation = PlugIn.GetCurrentCalculation(o.Id);
+                if (calculation != null)
                 {
-                    cc.Transform(e.Transform);
+                    calculation.Transform(e.Transform);
                 }
 
                 _isDirty[o.Id] = true;
