@@ -121,14 +121,14 @@ namespace Chameleon.ChameleonCategories._3d
                     double area = buildingParseOutput.Floors[0].FloorShape.Sum(o => o.Area);
 
                     // store calculated Data in current building
-                    var area3dCalculationCategory = new ObjectCalculationResult()
+                    var areaCalculation = new ObjectCalculationResult()
                     {
                         Area = area,
                         ObjectInfoConduitLocation = conduitLocation,
                         SectorId = sectorGuid
                     };
 
-                    plugIn.CurrentObjectCalculations[rhinoObject.Id] = new Building(buildingParseOutput.Floors, area3dCalculationCategory, this, composition);
+                    plugIn.CurrentObjectCalculations[rhinoObject.Id] = new Building(buildingParseOutput.Floors, areaCalculation, this, composition);
                     plugIn.CurrentConduitData[rhinoObject.Id] = new BuildingConduitData(this, buildingParseOutput);
                 }
             }

@@ -53,7 +53,7 @@ namespace Chameleon.ChameleonCategories._3d
             // bottom face.
             double currentHeight = bbox.Min.Z + 0.001;
             bool found = false;
-            int failiing = 0;
+            int slicesTried = 0;
             while (currentHeight <= bbox.Max.Z)
             {
                 var slicer = new Plane(new Point3d(0, 0, currentHeight), Vector3d.ZAxis);
@@ -69,7 +69,7 @@ namespace Chameleon.ChameleonCategories._3d
                 {
                     // The attempt counter goes up on every pass, not only on failed ones, so it
                     // counts total slices tried.
-                    currentHeight += failiing > 10 ? 1 : 0.5;
+                    currentHeight += slicesTried > 10 ? 1 : 0.5;
                 }
                 else
                 {
@@ -95,7 +95,7 @@ namespace Chameleon.ChameleonCategories._3d
                     currentHeight += floorHeight;
                 }
 
-                failiing++;
+                slicesTried++;
             }
 
             if (output.Floors.Count != 0)
