@@ -44,7 +44,7 @@ namespace Chameleon
                     sector.Aggreagate(totalResults.SectorResult);
                 }
 
-                var preSectorResult = new PerSectorResults(sector);
+                var perSectorResult = new PerSectorResults(sector);
                 
                 foreach (var categoryGroup in perCategory)
                 {
@@ -60,17 +60,17 @@ namespace Chameleon
                     foreach (var chameleonObject in categoryGroup)
                     {
                         chameleonObject.Aggreagate(perCategoryResults.CategoryResult);
-                        chameleonObject.Aggreagate(preSectorResult.SectorResult);
+                        chameleonObject.Aggreagate(perSectorResult.SectorResult);
                         chameleonObject.Aggreagate(totalResults.SectorResult);
                         chameleonObject.Aggreagate(categoryCalculations[categoryGroup.Key]);
                     }
 
-                    preSectorResult.CategoryResults.Add(perCategoryResults);
+                    perSectorResult.CategoryResults.Add(perCategoryResults);
                 }
 
-                preSectorResult.CategoryResults.Sort();
+                perSectorResult.CategoryResults.Sort();
                 
-                sectorResults.Add(preSectorResult);
+                sectorResults.Add(perSectorResult);
             }
 
             // Document-wide category rows are built from the running sums, not from the per-sector
