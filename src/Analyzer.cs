@@ -82,12 +82,11 @@ namespace Chameleon
             sectorResults.Sort();
             totalResults.CategoryResults.Sort();
             
-            var analyzerResults = new AnalyzerResults
+            return new AnalyzerResults
             {
                 SectorResults = sectorResults,
                 TotalResults = totalResults
             };
-            return analyzerResults;
         }
     }
 }

@@ -121,9 +121,7 @@ namespace Chameleon
             // filtered list.
             var floorshape = Brep.CreatePlanarBreps(curves, 0.001)?.ToList() ?? new List<Brep>();
             
-            var logicFloorshape = floorshape.Where(o => o != null).ToList();
-            
-            return logicFloorshape;
+            return floorshape.Where(o => o != null).ToList();
         }
     }
 }

@@ -230,9 +230,8 @@ namespace Chameleon
             }
             _lastUsedSectors = sectors;
             // Only valid sector calculations are passed on to the analyzer.
-            var sectorCalculations = sectors.Where(o => PlugIn.GetCurrentCalculation(o.Id) != null && !PlugIn.GetCurrentCalculation(o.Id).IsInvalid)
+            return sectors.Where(o => PlugIn.GetCurrentCalculation(o.Id) != null && !PlugIn.GetCurrentCalculation(o.Id).IsInvalid)
                 .ToDictionary(o => o.Id, p => (Sector)PlugIn.CurrentObjectCalculations[p.Id]);
-            return sectorCalculations;
         }
 
         private void CalculateObjects(List<RhinoObject> rhinoObjects, List<RhinoObject> sectors)
