@@ -55,13 +55,13 @@ public class BikeParking : ChameleonObject
     {
         // Fixed size that ignores the fontSize argument; the same values go to plane placement and
         // the background so the flag fits the text.
-        var textSize = 11;
-        var padding = 1.5;
+        var flagWidth = 11;
+        var flagHeight = 1.5;
 
-        var plane = Utils.FindPlaneOrientedToCamera(display, ObjectInfoConduitLocation, textSize, padding);
+        var plane = Utils.FindPlaneOrientedToCamera(display, ObjectInfoConduitLocation, flagWidth, flagHeight);
 
         // Draw the flag background
-        ChamiGraphics.DrawFlagBackground(display, textSize, padding, plane, color);
+        ChamiGraphics.DrawFlagBackground(display, flagWidth, flagHeight, plane, color);
 
         var text =
             $"Bike parking lot area: {BikeParkingsArea.ToAreaString()}\nBike parking places: {BikeParkingsCount.ToRoundedNumberString()}";

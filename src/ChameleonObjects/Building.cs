@@ -263,13 +263,13 @@ namespace Chameleon.ChameleonObjects
 
         public override void PrintObjectInfo(DisplayPipeline display, Color color, int fontSize)
         {
-            // The label has six lines, which must match the number of lines in the text below so
-            // the background fits the text.
-            int lineCount = 6;
-            int fontsizePercent = 12;
+            // The flag is six units high, one per line of the text below, so the background fits
+            // the text.
+            int flagHeight = 6;
+            int flagWidth = 12;
 
-            var plane = Utils.FindPlaneOrientedToCamera(display, ObjectInfoConduitLocation, fontsizePercent, lineCount);
-            ChamiGraphics.DrawFlagBackground(display, fontsizePercent, lineCount, plane, color);
+            var plane = Utils.FindPlaneOrientedToCamera(display, ObjectInfoConduitLocation, flagWidth, flagHeight);
+            ChamiGraphics.DrawFlagBackground(display, flagWidth, flagHeight, plane, color);
 
             string text =
                 $"Footprint area: {Utils.ToAreaString(Area)}\n" +

@@ -66,11 +66,11 @@ namespace Chameleon.ChameleonObjects
 
         public override void PrintObjectInfo(DisplayPipeline display, Color color, int fontSize)
         {
-            int lineCount = 11;
-            const double fontsizePercent = 1.5;
+            int flagWidth = 11;
+            const double flagHeight = 1.5;
 
-            var plane = Utils.FindPlaneOrientedToCamera(display, ObjectInfoConduitLocation, lineCount, fontsizePercent);
-            ChamiGraphics.DrawFlagBackground(display, lineCount, fontsizePercent, plane, color);
+            var plane = Utils.FindPlaneOrientedToCamera(display, ObjectInfoConduitLocation, flagWidth, flagHeight);
+            ChamiGraphics.DrawFlagBackground(display, flagWidth, flagHeight, plane, color);
 
             string text =
                 "Parking lot area: " + Utils.ToAreaString(ParkingsAbovegroundArea + ParkingsUndergroundArea) + "\n" +
