@@ -93,8 +93,8 @@ namespace Chameleon.Export
             int columns = analyzerResults.SectorResults.Count + 2;
             object[,] excelWorksheet = new object[rows,columns];
 
-            int i = 0, j = 0;
-            excelWorksheet[j, i] = "Sectors";
+            int i = 0;
+            excelWorksheet[0, i] = "Sectors";
             PrintDescription(_perSectorExcelFields, 1, excelWorksheet);
             i++;
             // The total goes in column 1 before the sectors. This keeps it next to the
@@ -112,10 +112,10 @@ namespace Chameleon.Export
             
             // Excel cells are 1-based, so the 0-based array [rows, columns] maps onto Cells[1,1]
             // through Cells[rows, columns].
-            var range = sheet.Cells[1, 1];
-            var range2 = sheet.Cells[rows, columns];
+            var firstCell = sheet.Cells[1, 1];
+            var lastCell = sheet.Cells[rows, columns];
 
-            var writeRange = sheet.Range[range, range2];
+            var writeRange = sheet.Range[firstCell, lastCell];
 
             // Assigning the whole 2D array writes every cell in one interop call rather than one
             // call per cell.
@@ -216,10 +216,10 @@ namespace Chameleon.Export
             }
 
 
-            var range = sheet.Cells[1, 1];
-            var range2 = sheet.Cells[rows, columns];
+            var firstCell = sheet.Cells[1, 1];
+            var lastCell = sheet.Cells[rows, columns];
 
-            var writeRange = sheet.Range[range, range2];
+            var writeRange = sheet.Range[firstCell, lastCell];
 
             writeRange.Value2 = excelWorksheet;
             sheet.Columns.AutoFit();
@@ -228,9 +228,9 @@ namespace Chameleon.Export
             // gets the darker bold style, as on the per-sector sheet.
             var headlinesRange = sheet.Range[sheet.Cells[1, 1], sheet.Cells[rows, 1]];
             headlinesRange.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(242, 242, 242));
-            var footerRange = sheet.Range[sheet.Cells[1, 2], sheet.Cells[rows, 2]];
-            footerRange.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(217, 217, 217));
-            footerRange.Font.Bold = true;
+            var totalsRange = sheet.Range[sheet.Cells[1, 2], sheet.Cells[rows, 2]];
+            totalsRange.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(217, 217, 217));
+            totalsRange.Font.Bold = true;
 
             // This restarts at the 0-based name row of the first block. Each step lands on the
             // next block's name row, matching the layout PrintSingleCategory produced.
@@ -378,18 +378,18 @@ namespace Chameleon.Export
         public void ColorMagic(Worksheet ws, int columnsCount, bool hasTotal = true)
         {
             int rows = _perSectorExcelFields.Count + 1;
-            var range1 = ws.Cells[1, 1];
-            var range2 = ws.Cells[rows, 1];
-            var range = ws.Range[range1, range2];
-            range.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(242, 242, 242));
+            var firstDescriptionCell = ws.Cells[1, 1];
+            var lastDescriptionCell = ws.Cells[rows, 1];
+            var descriptionsRange = ws.Range[firstDescriptionCell, lastDescriptionCell];
+            descriptionsRange.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(242, 242, 242));
 
             if (hasTotal)
             {
-                var range3 = ws.Cells[1, 2];
-                var range4 = ws.Cells[rows, 2];
-                var range5 = ws.Range[range3, range4];
-                range5.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(217, 217, 217));
-                range5.Font.Bold = true;
+                var firstTotalCell = ws.Cells[1, 2];
+                var lastTotalCell = ws.Cells[rows, 2];
+                var totalsRange = ws.Range[firstTotalCell, lastTotalCell];
+                totalsRange.Interior.Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(217, 217, 217));
+                totalsRange.Font.Bold = true;
             }
 
             // Index starts at 1, which is the array row of the first field on the per-sector
