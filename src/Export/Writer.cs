@@ -281,8 +281,7 @@ namespace Chameleon.Export
             int rowIndex = rowStartIndex;
             foreach (var excelField in excelFields)
             {
-                var headline = excelField.Description;
-                result[rowIndex, 0] = headline;
+                result[rowIndex, 0] = excelField.Description;
                 rowIndex++;
             }
         }
@@ -324,14 +323,12 @@ namespace Chameleon.Export
         /// </summary>
         public void IterateSector(PerSectorResults sectorResults, int columnIndex, object[,] excelWorksheet)
         {
-            var sheet = excelWorksheet;
             excelWorksheet[0, columnIndex] = sectorResults.SectorName;
 
             int i = 1;
             foreach (var o in _perSectorExcelFields)
             {
-                var generated = o.GetValue(sectorResults.SectorResult);
-                sheet[i, columnIndex] = generated;
+                excelWorksheet[i, columnIndex] = o.GetValue(sectorResults.SectorResult);
                 i++;
             }
         }
@@ -342,13 +339,10 @@ namespace Chameleon.Export
         /// </summary>
         public void IterateCategory(List<ExcelField> excelFields, PerCategoryResults categoryResults, int columnIndex, int rowStartIndex, object[,] excelWorksheet)
         {
-            var sheet = excelWorksheet;
-
             int rowIndex = rowStartIndex;
             foreach (var o in excelFields)
             {
-                var generated = o.GetValue(categoryResults.CategoryResult);
-                sheet[rowIndex, columnIndex] = generated;
+                excelWorksheet[rowIndex, columnIndex] = o.GetValue(categoryResults.CategoryResult);
                 rowIndex++;
             }
         }
@@ -359,13 +353,10 @@ namespace Chameleon.Export
         /// </summary>
         public void IterateCategoryTotal(List<ExcelField> excelFields, AreaCalculations totalResults, int rowStartIndex, object[,] excelWorksheet)
         {
-            var sheet = excelWorksheet;
-
             int rowIndex = rowStartIndex;
             foreach (var o in excelFields)
             {
-                var generated = o.GetValue(totalResults);
-                sheet[rowIndex, 1] = generated;
+                excelWorksheet[rowIndex, 1] = o.GetValue(totalResults);
                 rowIndex++;
             }
         }
