@@ -42,7 +42,7 @@ namespace Chameleon.UI.ChameleonSettings
             // Cancel returns no category, so the edited copy is simply discarded.
             AbortButton.Click += (sender, e) => Close(new DialogCategoryResult { DialogResult = DialogResult.Cancel });
 
-            TableLayout tableLayout1 = new TableLayout
+            TableLayout buttonsLayout = new TableLayout
             {
                 Padding = new Padding(5, 10, 5, 5),
                 Spacing = new Size(5, 5),
@@ -65,7 +65,7 @@ namespace Chameleon.UI.ChameleonSettings
                 Items =
                 {
                     new StackLayoutItem { Control = new Scrollable { Content = stackLayout, Border = BorderType.None, Padding = new Padding(0,0,15,0)}, Expand = true},
-                    tableLayout1
+                    buttonsLayout
 
                 }
             };

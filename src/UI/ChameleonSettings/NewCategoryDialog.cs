@@ -152,7 +152,7 @@ namespace Chameleon.UI.ChameleonSettings
                 stackLayout.Items.Add(tree);
             }
 
-            TableLayout tableLayout1 = new TableLayout
+            TableLayout buttonsLayout = new TableLayout
             {
                 Padding = new Padding(5, 10, 5, 5),
                 Spacing = new Size(5, 5),
@@ -170,7 +170,7 @@ namespace Chameleon.UI.ChameleonSettings
                 Rows =
                 {
                     new TableRow( stackLayout ),
-                    new TableRow( tableLayout1 )
+                    new TableRow( buttonsLayout )
                 }
             };
             Content = tableLayout;
