@@ -270,13 +270,13 @@ namespace Chameleon.UI.ChameleonSettings.Sections
         /// </summary>
         private void addCategoryButton_Click(StackLayout layout, bool isBuilding, bool isRegion)
         {
-            var containerDialog = new NewCategoryDialog(isBuilding, isRegion);
+            var newCategoryDialog = new NewCategoryDialog(isBuilding, isRegion);
 
-            var containerResult = containerDialog.ShowModal(RhinoEtoApp.MainWindow);
+            var newCategoryResult = newCategoryDialog.ShowModal(RhinoEtoApp.MainWindow);
 
-            if (containerResult?.DialogResult == DialogResult.Ok)
+            if (newCategoryResult?.DialogResult == DialogResult.Ok)
             {
-                var dialog = new CategoryDialog(containerResult.ChameleonCategory, this);
+                var dialog = new CategoryDialog(newCategoryResult.ChameleonCategory, this);
 
                 var dialogResult = dialog.ShowModal(RhinoEtoApp.MainWindow);
 
