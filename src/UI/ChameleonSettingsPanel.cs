@@ -28,21 +28,21 @@ namespace Chameleon.UI
         }
 
         private EtoCollapsibleSectionHolder m_holder;
-        private DalnotraGoalsSection busoleGoalsSection;
+        private DalnotraGoalsSection dalnotraGoalsSection;
         private CategoriesSection categoriesSection;
 
 
         public void InitializeComponents()
         {
             m_holder = new EtoCollapsibleSectionHolder();
-            busoleGoalsSection = new DalnotraGoalsSection(_settingsPage);
+            dalnotraGoalsSection = new DalnotraGoalsSection(_settingsPage);
             categoriesSection = new CategoriesSection(_settingsPage);
         }
 
         public void InitializeLayout()
         {
             // Sections appear in the order they are added.
-            m_holder.Add(busoleGoalsSection);
+            m_holder.Add(dalnotraGoalsSection);
             m_holder.Add(categoriesSection);
 
             Content = m_holder;
