@@ -144,7 +144,7 @@ namespace Chameleon.UI.ChameleonSettings
                     ChameleonCategory = new TreeCategory
                     {
                         TreeRadius = 4.5,
-                        TreeCO2Consumption = 10
+                        TreeCO2Consumption = ChameleonConstants.TreeCO2Comsumtion
                     }
                 });
 
