@@ -77,10 +77,10 @@ namespace Chameleon.UI.Builders.Categories
             // its content a StackLayout, and its first item's handler a
             // CollapsibleSectionContainerHandler. Any other shape throws an InvalidCastException
             // or an index error here.
-            var s = (CollapsibleSectionContainerHandler)((StackLayout)((Scrollable)generalConstantsCollapsibleContainer.Content).Content).Items[0].Control.Handler;
+            var sectionHandler = (CollapsibleSectionContainerHandler)((StackLayout)((Scrollable)generalConstantsCollapsibleContainer.Content).Content).Items[0].Control.Handler;
             // Runs after the section is added, because the divider only exists once the holder has
             // built its first item.
-            s.Divider.Color = Extensions.ChamiGraphics.LightGray;
+            sectionHandler.Divider.Color = Extensions.ChamiGraphics.LightGray;
             layout.Items.Add(new StackLayoutItem { Control = generalConstantsCollapsibleContainer });
         }
 
@@ -110,8 +110,8 @@ namespace Chameleon.UI.Builders.Categories
 
             // The composition layout must be the second item of the layout, after the settings
             // table, so the CompositionChanged handler can replace it by index.
-            var compostionLayout = _category.BuildingComposition.GetCompositionLayout(_category.ColorScheme, true);
-            layout.Items.Add(compostionLayout);
+            var compositionLayout = _category.BuildingComposition.GetCompositionLayout(_category.ColorScheme, true);
+            layout.Items.Add(compositionLayout);
 
             // The handler is never removed, so each call to this method adds another subscriber to
             // the composition. Every earlier subscriber keeps writing to its own layout.
@@ -260,7 +260,7 @@ namespace Chameleon.UI.Builders.Categories
         /// </summary>
         private StackLayout GetOfficesConstantSettingsLayout()
         {
-            var nsOffiecFloorHeight = new NumericStepper { MinValue = 1, DecimalPlaces = 2, Increment = 0.1 }
+            var nsOfficeFloorHeight = new NumericStepper { MinValue = 1, DecimalPlaces = 2, Increment = 0.1 }
                                        .Bind(ns => ns.Value, _category, rfh => rfh.OfficeFloorHeight);
 
             // Same range as the residential ratio: 0.1 to 1 with three decimals.
@@ -283,7 +283,7 @@ namespace Chameleon.UI.Builders.Categories
             generalConstantsLayout.Rows.Add(new TableRow(
                 new TableCell(new Label { Text = "Offices floor height" }),
                 new TableCell(null),
-                new TableCell(nsOffiecFloorHeight)));
+                new TableCell(nsOfficeFloorHeight)));
 
             generalConstantsLayout.Rows.Add(new TableRow(
                 new TableCell(new Label { Text = "Offices net floor area ratio" }),

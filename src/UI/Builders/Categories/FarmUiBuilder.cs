@@ -39,7 +39,7 @@ namespace Chameleon.UI.Builders.Categories
         {
             // A minimum of 0.01 stops the crop yield from being set to zero or a negative value in
             // the editor.
-            var croupYieldingBox = new NumericStepper
+            var cropYieldBox = new NumericStepper
             {
                 MinValue = 0.01,
                 Increment = 0.1,
@@ -47,13 +47,13 @@ namespace Chameleon.UI.Builders.Categories
             };
             // Two-way binding, so stepping the value writes straight into FoodProductionPerM2 on
             // the category.
-            croupYieldingBox.Bind(ns => ns.Value, _category, c => c.FoodProductionPerM2);
+            cropYieldBox.Bind(ns => ns.Value, _category, c => c.FoodProductionPerM2);
 
             var table = UIHelpers.GetBasicSettingsLayout();
             // The common fields go in before the crop yield row, so the crop yield is always the
             // last row of the table.
             UIHelpers.InsertCommonCategoryFields(table, _category, section);
-            table.Rows.Add(new TableRow(new TableCell(new Label { Text = "Crop yield [kg/m²]" }), croupYieldingBox));
+            table.Rows.Add(new TableRow(new TableCell(new Label { Text = "Crop yield [kg/m²]" }), cropYieldBox));
 
             layout.Items.Add(table);
         }
