@@ -31,8 +31,8 @@ namespace Chameleon.UI.Dalnotra.Sections
             // settings handler.
             var parkingBar = ParkingSection.GetTotalBar(width, analyzerResults.TotalResults.SectorResult, true);
             var bikeParkingBar = BikeParkingSection.GetTotalBar(width, analyzerResults.TotalResults.SectorResult, true);
-            var DensityBar = DensitySection.GetTotalBar(width, analyzerResults.TotalResults.SectorResult, plugIn, true);
-            var FsiBar = FsiSection.GetTotalBar(width, analyzerResults.TotalResults.SectorResult, plugIn, true);
+            var densityBar = DensitySection.GetTotalBar(width, analyzerResults.TotalResults.SectorResult, plugIn, true);
+            var fsiBar = FsiSection.GetTotalBar(width, analyzerResults.TotalResults.SectorResult, plugIn, true);
             var totalAreaBar = TotalAreaSection.GetTotalBar(width, analyzerResults.TotalResults.SectorResult, plugIn, true);
             var totalAreaNettoBar = TotalAreaNettoSection.GetTotalBar(width, analyzerResults.TotalResults.SectorResult, plugIn, true);
             
@@ -44,7 +44,7 @@ namespace Chameleon.UI.Dalnotra.Sections
                 Items =
                 {
                     parkingBar, bikeParkingBar,
-                    FsiBar, DensityBar,
+                    fsiBar, densityBar,
                     totalAreaBar, totalAreaNettoBar
                 }
             };
