@@ -5,7 +5,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino.UI;
 using System;
-using system = System;
 
 namespace Chameleon.UI.Components
 {

@@ -235,7 +235,7 @@ namespace Chameleon.UI.Builders.ObjectSections
                     Items = { msg }
                 });
             }
-            else if (!showOutOfSectorWarning && firstItemId == _errorMessageId.ToString())
+            else if (!showOutOfSectorWarning && firstItemId == _errorMessageId)
             {
                 // Removes the wrapper that was inserted at index 0. _errorMessageId is kept, and a
                 // later warning replaces it with a new one.

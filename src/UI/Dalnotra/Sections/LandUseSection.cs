@@ -58,7 +58,6 @@ namespace Chameleon.UI.Dalnotra.Sections
     private void AddBar(Eto.Forms.StackLayout layout, string name, Eto.Drawing.Color color, double ratio, double value, int width)
     {
       int barWidth = (int)(Math.Min(1d, ratio) * width);
-      Eto.Drawing.Color barColor = color;
       Eto.Forms.StackLayout barLabel = new Eto.Forms.StackLayout
       {
         Orientation = Eto.Forms.Orientation.Horizontal,
@@ -71,7 +70,7 @@ namespace Chameleon.UI.Dalnotra.Sections
             new Eto.Forms.Label{ Text=string.Format("( {0}% )",Extensions.Utils.ToNumberString(ratio*100)),Font=new Eto.Drawing.Font(Eto.Drawing.FontFamilies.Sans,8,Eto.Drawing.FontStyle.Italic)}
           }
       };
-      var bar = Extensions.ChamiGraphics.GetSingleBar(barWidth, barColor, barLabel);
+      var bar = Extensions.ChamiGraphics.GetSingleBar(barWidth, color, barLabel);
 
       layout.Items.Add(bar);
     }
