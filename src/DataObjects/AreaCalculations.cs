@@ -151,7 +151,7 @@ namespace Chameleon.DataObjects
         public AreaCalculations CategoryResult { get; set; }
 
         /// <summary>
-        /// Ordinal comparison of names through string.CompareTo, which follows the current culture.
+        /// Compares names through string.CompareTo, which follows the current culture.
         /// </summary>
         public int CompareTo(PerCategoryResults other)
         {
