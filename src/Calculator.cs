@@ -98,8 +98,8 @@ namespace Chameleon
             }
             else if (rhinoObject.ObjectType == ObjectType.Mesh)
             {
-                var mesh = Intersection.MeshPlane((Mesh) rhinoObject.Geometry, plane);
-                return mesh?.Select(p => p.ToNurbsCurve()).ToList();
+                var sections = Intersection.MeshPlane((Mesh) rhinoObject.Geometry, plane);
+                return sections?.Select(p => p.ToNurbsCurve()).ToList();
 
             }
             else
@@ -121,9 +121,7 @@ namespace Chameleon
             // filtered list.
             var floorshape = Brep.CreatePlanarBreps(curves, 0.001)?.ToList() ?? new List<Brep>();
             
-            var logicFloorshape = floorshape.Where(o => o != null).ToList();
-            
-            return logicFloorshape;
+            return floorshape.Where(o => o != null).ToList();
         }
     }
 }

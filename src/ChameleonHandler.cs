@@ -143,17 +143,17 @@ namespace Chameleon
             if (e.ObjectCount == 0) return;
             foreach (var o in e.Objects)
             {
-                IDisplayable cd = PlugIn.GetCurrentConduitData(o.Id);
+                IDisplayable conduitData = PlugIn.GetCurrentConduitData(o.Id);
                 // Display data follows the transform at once, except for moves that change height.
-                if (cd != null && !e.Transform.IsHeightBeingChanged())
+                if (conduitData != null && !e.Transform.IsHeightBeingChanged())
                 {
                     PlugIn.CurrentConduitData[o.Id].Transform(e.Transform);
                 }
 
-                var cc = PlugIn.GetCurrentCalculation(o.Id);
-                if (cc != null)
+                var calculation = PlugIn.GetCurrentCalculation(o.Id);
+                if (calculation != null)
                 {
-                    cc.Transform(e.Transform);
+                    calculation.Transform(e.Transform);
                 }
 
                 _isDirty[o.Id] = true;
@@ -230,9 +230,8 @@ namespace Chameleon
             }
             _lastUsedSectors = sectors;
             // Only valid sector calculations are passed on to the analyzer.
-            var sectorCalculations = sectors.Where(o => PlugIn.GetCurrentCalculation(o.Id) != null && !PlugIn.GetCurrentCalculation(o.Id).IsInvalid)
+            return sectors.Where(o => PlugIn.GetCurrentCalculation(o.Id) != null && !PlugIn.GetCurrentCalculation(o.Id).IsInvalid)
                 .ToDictionary(o => o.Id, p => (Sector)PlugIn.CurrentObjectCalculations[p.Id]);
-            return sectorCalculations;
         }
 
         private void CalculateObjects(List<RhinoObject> rhinoObjects, List<RhinoObject> sectors)
