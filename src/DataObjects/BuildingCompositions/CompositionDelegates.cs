@@ -1,6 +1,3 @@
-using Chameleon.DataObjects.Enums;
-using Newtonsoft.Json;
-
 namespace Chameleon.DataObjects.BuildingCompositions
 {
     /// <summary>
