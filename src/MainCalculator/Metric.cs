@@ -88,8 +88,8 @@ namespace Chameleon.MainCalculator
 
                 foreach (string variable in variables)
                 {
-                    double d = metricVariables.ContainsKey(variable) ? metricVariables[variable] : 0;
-                    _compiledExpression.Bind(variable, d);
+                    double variableValue = metricVariables.ContainsKey(variable) ? metricVariables[variable] : 0;
+                    _compiledExpression.Bind(variable, variableValue);
                 }
 
                 return _compiledExpression.Eval<double>();
@@ -143,8 +143,8 @@ namespace Chameleon.MainCalculator
 
                     foreach (string variable in variables)
                     {
-                        double d = metricVariables.ContainsKey(variable) ? metricVariables[variable] : 0;
-                        _compiledGoalExpression.Bind(variable, d);
+                        double variableValue = metricVariables.ContainsKey(variable) ? metricVariables[variable] : 0;
+                        _compiledGoalExpression.Bind(variable, variableValue);
                     }
 
                     return _compiledGoalExpression.Eval<double>();

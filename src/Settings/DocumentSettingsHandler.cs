@@ -172,9 +172,9 @@ namespace Chameleon.Settings
                   if (dialog_rc.DialogData.CreateLayers)
                   {
                     // Create layers without asking user
-                    var e = doc.BeginUndoRecord("Initialize version layers");
+                    var undoRecordSn = doc.BeginUndoRecord("Initialize version layers");
                     doc.InitializeLayers(CurrentProject, true, true);
-                    if (e != 0) doc.EndUndoRecord(e);
+                    if (undoRecordSn != 0) doc.EndUndoRecord(undoRecordSn);
                   }
                 }
                 // Update panel to show new project settings

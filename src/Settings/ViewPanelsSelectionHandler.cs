@@ -64,15 +64,15 @@ namespace Chameleon.Settings
       // Update current selection based on type of objects that got selected (type sector, metric, other, not supported = no selection)
       // It could be faster to make logic work on type of single object, but we need aggregated counters for metrics, sectors, other
       var selectedObjects = rhinoDoc.Objects.GetSelectedObjects(false, false).ToList();
-      foreach (var obj in selectedObjects)
+      foreach (var rhinoObject in selectedObjects)
       {
-        if (obj.IsDeleted)
+        if (rhinoObject.IsDeleted)
           continue;
 
-        var layer = obj.GetLayer();
+        var layer = rhinoObject.GetLayer();
         if (layer.Id == ChameleonPlugIn.Instance.DocumentSettingsHandler.ProjectSettings.SectorsLayerId)
         {
-          SelectedSectors.Add(obj);
+          SelectedSectors.Add(rhinoObject);
           continue;
         }
 
@@ -80,7 +80,7 @@ namespace Chameleon.Settings
         CategoryBase objectCategory = ChameleonPlugIn.Instance.DocumentSettingsHandler.GetLayerObjectCategory(layer.Id);
         if (objectCategory != null)
         {
-          SelectedOtherObjects.Add(obj);
+          SelectedOtherObjects.Add(rhinoObject);
         }
       }
     }

@@ -27,7 +27,7 @@ namespace Chameleon.DataObjects.ConduitDataObjects
 			var floor = new Brep();
 			var cTop = new Brep() ;
 			
-			foreach(var obj in objectSlices) floor.AppendMany(obj.Shapes);
+			foreach(var slice in objectSlices) floor.AppendMany(slice.Shapes);
 			cTop.AppendMany(ceiling.Shapes);
 			_displayedObjects =
 			[
@@ -47,7 +47,7 @@ namespace Chameleon.DataObjects.ConduitDataObjects
 				var displayColor = categoryResults.Key.ObjectFunction.Color;
 
 				var floor = new Brep();
-				foreach (var obj in categoryResults) floor.AppendMany(obj.Shapes);
+				foreach (var slice in categoryResults) floor.AppendMany(slice.Shapes);
 				var material = new DisplayMaterial(displayColor);
 				return (floor, displayColor, material);
 			}).ToList();
