@@ -85,8 +85,8 @@ namespace Chameleon.MainCalculator
         {
             if (Intersection.BrepPlane(rhinoObjectBrep, plane, 0.01, out var curves, out _))
             {
-                var floorAreaData = curves.Select(p=>p.ToNurbsCurve()).ToList();
-                return new FloorAreaData(floorAreaData, plane.OriginZ - offset);
+                var intersectionCurves = curves.Select(p=>p.ToNurbsCurve()).ToList();
+                return new FloorAreaData(intersectionCurves, plane.OriginZ - offset);
             }
             // A failed brep intersection gives an empty curve list instead of null. The mesh path
             // can instead pass null when the intersection returns nothing.

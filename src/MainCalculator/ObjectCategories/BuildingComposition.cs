@@ -35,14 +35,14 @@ namespace Chameleon.MainCalculator.ObjectCategories
         public double GetHeightAboveFillingItem()
         {
             double height = 0;
-            var heightAboveFillingItem = false;
+            var isAboveFillingItem = false;
             foreach (var item in CompositionItems)
             {
                 // Items before the filling item are skipped.
-                if (!heightAboveFillingItem && !item.IsDefaultItem) continue;
+                if (!isAboveFillingItem && !item.IsDefaultItem) continue;
                 if (item.IsDefaultItem)
                 {
-                    heightAboveFillingItem = true;
+                    isAboveFillingItem = true;
                     continue;
                 }
                 height += item.ItemFloorHeight * item.FloorsCount.Value;
