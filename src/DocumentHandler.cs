@@ -245,8 +245,7 @@ namespace Chameleon
             }
 
             
-            var hasSectorModified = dirtySectors.Any();
-            return hasSectorModified;
+            return dirtySectors.Any();
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ public class DesignVersion
     {
         if (VersionLayerId != null)
         {
-            return new List<Guid> { VersionLayerId!.Value };
+            return new List<Guid> { VersionLayerId.Value };
         }
 
         var categoryLayerIds = CategoryLayerAssignment.Values.ToList();

@@ -59,8 +59,8 @@ namespace Chameleon.MainCalculator
             // Dictionary.Add throws if ids are duplicated, including when a simple category and a
             // composed category share an id.
             _categoriesDict = new Dictionary<Guid, CategoryBase>();
-            foreach (var category in SimpleCategories) _categoriesDict.Add(category.Id, (CategoryBase)category);
-            foreach (var category in ComposedCategories) _categoriesDict.Add(category.Id, (CategoryBase)category);
+            foreach (var category in SimpleCategories) _categoriesDict.Add(category.Id, category);
+            foreach (var category in ComposedCategories) _categoriesDict.Add(category.Id, category);
         }
 
         public CategoryBase GetCategory(Guid categoryId)

@@ -94,7 +94,7 @@ namespace Chameleon.MainCalculator
                 var rhinoLayer = doc.Layers.FindId(newLayer.Value);
                 if (rhinoLayer != null)
                 {
-                    var success = doc.Layers.SetCurrentLayerIndex(rhinoLayer.Index, true);
+                    doc.Layers.SetCurrentLayerIndex(rhinoLayer.Index, true);
                 }
             }
 
