@@ -5,7 +5,7 @@ namespace Chameleon.DataObjects
     public static class Constants
     {
         /// <summary>
-        /// Replaces '.' in expression text, likely so dotted names survive the expression parser.
+        /// Replaces '.' in expression text, as the expression parser takes no dot in a variable name.
         /// </summary>
         public static readonly string EXPRESSION_DOT_EQUIVALENT = "___CHAMELEON___";
         public static readonly string AREA_CALCULATION_IDENTIFIER = "area";

@@ -305,7 +305,7 @@ public class BuildingComposition : ICloneable, IEquatable<BuildingComposition>
         // for this to point at the same item.
         deleteButton.Click += (deleteSender, deleteEvent) => { RemoveCompositionItem(index); };
 
-        // Each row goes in at position 3, below the two heading rows and above the default row, so
+        // Each row goes in at position 3, below the two heading rows and the default row, so
         // later items end up higher, mirroring the read-only view.
         compositionLayout.Rows.Insert(3, new TableRow(new TableCell(typeDropdown), new TableCell(floorEstimate),
             null, new TableCell(deleteButton)));
