@@ -306,31 +306,31 @@ namespace Chameleon
                     _excel.ScreenUpdating = false;
                     _excel.DisplayAlerts = false;
 
-                    var sheet = _workBook.GetOrCreateScheet(_metricsSheetName, null);
+                    var sheet = _workBook.GetOrCreateSheet(_metricsSheetName, null);
                     MetricsSheetExporter.ExportSheet(sheet, exportTask.Metrics);
 
                     // Land use per category, per function or sub function
-                    sheet = _workBook.GetOrCreateScheet(_landUseCategorySheet, _landUsePerCategoryExporter.PrepareSheet);
+                    sheet = _workBook.GetOrCreateSheet(_landUseCategorySheet, _landUsePerCategoryExporter.PrepareSheet);
                     _landUsePerCategoryExporter.ExportSheet(sheet, exportTask.LandUseCategory);
-                    sheet = _workBook.GetOrCreateScheet(_landUseFunctionSheetName, _landUsePerFunctionExporter.PrepareSheet);
+                    sheet = _workBook.GetOrCreateSheet(_landUseFunctionSheetName, _landUsePerFunctionExporter.PrepareSheet);
                     _landUsePerFunctionExporter.ExportSheet(sheet, exportTask.LandUseFunction);
 
                     // Export floor distribution
                     // floor dist - Per category
-                    sheet = _workBook.GetOrCreateScheet(_floorDistributionCategorySheetName, _floorDistributionPerCategoryExporter.PrepareSheet);
+                    sheet = _workBook.GetOrCreateSheet(_floorDistributionCategorySheetName, _floorDistributionPerCategoryExporter.PrepareSheet);
                     _floorDistributionPerCategoryExporter.ExportSheet(sheet, exportTask.FloorDistributionCategory);
                     // floor dist - Per function or sub function
-                    sheet = _workBook.GetOrCreateScheet(_floorDistributionFunctionSheetName, _floorDistributionPerFunctionExporter.PrepareSheet);
+                    sheet = _workBook.GetOrCreateSheet(_floorDistributionFunctionSheetName, _floorDistributionPerFunctionExporter.PrepareSheet);
                     _floorDistributionPerFunctionExporter.ExportSheet(sheet, exportTask.FloorDistributionFunction);
 
 
                     // Export Numeric Results
                     // Numeric - Per category
-                    sheet = _workBook.GetOrCreateScheet(_perCategorySheetName, null);
+                    sheet = _workBook.GetOrCreateSheet(_perCategorySheetName, null);
                     NumericResultsSheetExporter.ExportSheet(sheet, exportTask.NumericCategory);
 
                     // Numeric - Per function or sub function
-                    sheet = _workBook.GetOrCreateScheet(_perFunctionSheetName, null);
+                    sheet = _workBook.GetOrCreateSheet(_perFunctionSheetName, null);
                     NumericResultsSheetExporter.ExportSheet(sheet, exportTask.NumericFunction);
 
 

@@ -36,28 +36,28 @@ namespace Chameleon.Extensions
 
 
         /// <summary>
-        /// The result is indexed [column, row], the transpose of the input rows. The first row sets
-        /// the width, so an empty list throws, and a shorter later row throws on indexing.
+        /// Each inner list is one column; the result is indexed [row, column]. The first column sets
+        /// the row count, so an empty list throws, and a shorter later column throws on indexing.
         /// </summary>
-        public static object[,] To2dArray(this List<List<object>> obj)
+        public static object[,] To2dArray(this List<List<object>> columns)
         {
-            var width = obj.First().Count;
-            var height = obj.Count;
+            var rowsCount = columns.First().Count;
+            var columnsCount = columns.Count;
 
-            var arr = new object[width, height];
-            for (int iy = 0; iy < height; iy++)
+            var arr = new object[rowsCount, columnsCount];
+            for (int column = 0; column < columnsCount; column++)
             {
-                int ix = 0;
-                while (ix < width)
+                int row = 0;
+                while (row < rowsCount)
                 {
-                    arr[ix, iy] = obj[iy][ix];
-                    ix++;
+                    arr[row, column] = columns[column][row];
+                    row++;
                 }
             }
             return arr;
         }
 
-        public static Worksheet GetOrCreateScheet(this Workbook workBook, string name, Action<Worksheet> onCreate = null)
+        public static Worksheet GetOrCreateSheet(this Workbook workBook, string name, Action<Worksheet> onCreate = null)
         {
             try
             {
@@ -70,23 +70,21 @@ namespace Chameleon.Extensions
             {
                 // With every position argument missing, Excel adds the sheet before the active
                 // sheet.
-                dynamic resFirst = workBook.Worksheets.Add(
+                dynamic newSheet = workBook.Worksheets.Add(
                     Type.Missing,
                     Type.Missing,
                     Type.Missing,
                     Type.Missing
                 );
 
-                resFirst.Name = name;
+                newSheet.Name = name;
 
                 // onCreate runs only for a newly created sheet, never for one that already exists.
                 if (onCreate != null)
                 {
-                    dynamic newSheet = resFirst;
                     onCreate.Invoke(newSheet);
                 }
-                dynamic res = resFirst;
-                return res;
+                return newSheet;
             }
         }
 
@@ -146,7 +144,7 @@ namespace Chameleon.Extensions
         /// Light grey fills column A and the header row, and the header row gets borders. Column B,
         /// the total column, is darker and bold by default.
         /// </summary>
-        public static void BaseColorSheet(this Microsoft.Office.Interop.Excel.Worksheet ws, int rowsCount, int columnsCount, bool totalColumnBolt = true)
+        public static void BaseColorSheet(this Microsoft.Office.Interop.Excel.Worksheet ws, int rowsCount, int columnsCount, bool totalColumnBold = true)
         {
             var defaultRange = ws.Range[GetExcelStringIndex(0, 0), GetExcelStringIndex(0, rowsCount - 1)];
             defaultRange.Interior.Color = System.Drawing.ColorTranslator.ToOle(Color.FromArgb(242, 242, 242));
@@ -158,7 +156,7 @@ namespace Chameleon.Extensions
             
             defaultRange = ws.Range[GetExcelStringIndex(1, 0), GetExcelStringIndex(1, rowsCount - 1)];
             defaultRange.Interior.Color = System.Drawing.ColorTranslator.ToOle(Color.FromArgb(217, 217, 217));
-            defaultRange.Font.Bold = totalColumnBolt;
+            defaultRange.Font.Bold = totalColumnBold;
         }
 
 
@@ -172,7 +170,7 @@ namespace Chameleon.Extensions
             }; 
             // The sectors are ordered by name, and each one's items are realigned to the order of
             // the total results.
-            var sectionsIteratorSections = analyzerResults.GetSectorsResults()
+            var sectorSections = analyzerResults.GetSectorsResults()
                 .Where(o => o.Key != Guid.Empty) //Skip out of sector
                 .Select(o =>
                 new FloorDistributionIterator()
@@ -185,7 +183,7 @@ namespace Chameleon.Extensions
 
             var sections = new List<FloorDistributionIterator>();
             sections.Add(totalResultsAreaSection);
-            sections.AddRange(sectionsIteratorSections);
+            sections.AddRange(sectorSections);
             return sections;
         }
 
@@ -197,9 +195,9 @@ namespace Chameleon.Extensions
                 new NumericSectionIterator("Total results", totalResults, getDataFunction(totalResults))
             };
 
-            var totalSectionResults = analyzerResults.GetSectorsResults();
+            var sectorsResults = analyzerResults.GetSectorsResults();
 
-            var allSections = totalSectionResults
+            var allSections = sectorsResults
                .Where(o => o.Key != Guid.Empty) //Skip out of sector
                .Select(o =>
                {
@@ -213,7 +211,7 @@ namespace Chameleon.Extensions
 
             // Results outside every sector, under the empty Guid, always come last as "Out of
             // sector".
-            var skippedSection = totalSectionResults.Where(o => o.Key == Guid.Empty);
+            var skippedSection = sectorsResults.Where(o => o.Key == Guid.Empty);
             if (skippedSection.Any())
             {
                 var sector = ChameleonPlugIn.Instance.GetCurrentSectorCalculation(skippedSection.First().Key);
