@@ -19,14 +19,14 @@ namespace Chameleon.Export
             try
             {
                 var totalResults = analyzerResults.GetTotalResults();
-                var aggregatedResutls = analyzerResults.GetSectorsResults();
+                var sectorsResults = analyzerResults.GetSectorsResults();
                 var resultMatrix = new List<List<object>>();
                 
                 // Each inner list is one column of the sheet. Row count is read from the
                 // description column, so every column must have the same length.
                 resultMatrix.Add(GetDescriptionColumn(allSortedSections));
                 resultMatrix.Add(GetSectorExportResult(totalResults, "Total results", allSortedSections));
-                foreach (var results in aggregatedResutls)
+                foreach (var results in sectorsResults)
                 {
                     var sector = ChameleonPlugIn.Instance.GetCurrentSectorCalculation(results.Key);
                     // Results whose key has no current sector are labelled "Out of sector".
@@ -66,12 +66,12 @@ namespace Chameleon.Export
             {
                 // Empty cell lines up with the section name row in the description column.
                 sectorResultExport.Add("");
-                var sanctionResults = section.GetSectorCalculatedResults(sectorResult);
-                if (sanctionResults != null)
+                var sectionResults = section.GetSectorCalculatedResults(sectorResult);
+                if (sectionResults != null)
                 {
                     if (section.Type != ObjectDimension.Point)
-                        sectorResultExport.Add(sanctionResults.Area.ToNumberString());
-                    foreach (var calculation in sanctionResults.Calculations)
+                        sectorResultExport.Add(sectionResults.Area.ToNumberString());
+                    foreach (var calculation in sectionResults.Calculations)
                     {
                         sectorResultExport.Add(calculation.Value.ToNumberString());
                     }
@@ -124,18 +124,18 @@ namespace Chameleon.Export
             range = ws.Range[ws.Cells[1, 1], ws.Cells[1, columnsCount]];
             SetBorderColor(range, ColorTranslator.ToOle(Color.Black.LightenColor(0.66)));
             // Row 4 is the first section name row, after the three sector header rows.
-            int indCol = 4;
+            int sectionRow = 4;
             foreach (SectionIterator section in allSortedSections)
             {
-                range = ws.Range[ws.Cells[indCol, 1], ws.Cells[indCol, columnsCount]];
+                range = ws.Range[ws.Cells[sectionRow, 1], ws.Cells[sectionRow, columnsCount]];
                 int sectionColor = ColorTranslator.ToOle(section.Color.LightenColor(0.50));
                 SetBorderColor(range, sectionColor);
                 range.Interior.Color = ColorTranslator.ToOle(section.Color.LightenColor(0.075));
                 // Skips the name row and one row per calculation. A non-Point section has one more
                 // row for its area.
-                indCol += section.SectionFunctionCalculations.Calculations.Count + 1;
+                sectionRow += section.SectionFunctionCalculations.Calculations.Count + 1;
                 if (section.Type != ObjectDimension.Point)
-                    indCol++;
+                    sectionRow++;
             }
         }
         /// <summary>

@@ -172,7 +172,7 @@ namespace Chameleon.Export
 
             // Set series data based on item areas
             series.XValues = remap.Select(o => o.Name).ToArray();
-            series.Values = remap.Select(o => o.Item2).ToArray();
+            series.Values = remap.Select(o => o.Area).ToArray();
 
             // Assign series color
             int index = 1;

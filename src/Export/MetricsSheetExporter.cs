@@ -24,10 +24,10 @@ namespace Chameleon.Export
                 // The first section supplies the row labels and colours; every section is assumed
                 // to list the same metrics in the same order. An empty list throws here and ends
                 // in the failure path.
-                var samlpeMetricsIterator = metricsIterator.First();
+                var sampleMetricsIterator = metricsIterator.First();
 
                 List<List<object>> columns = new List<List<object>>();
-                columns.Add(GetDescriptionColumn(samlpeMetricsIterator));
+                columns.Add(GetDescriptionColumn(sampleMetricsIterator));
                 columns
                     .AddRange(metricsIterator
                     .Select(o => GetSectorExportResult(o))
@@ -38,13 +38,13 @@ namespace Chameleon.Export
                 var maxRow = columns[0].Count;
                 var maxColumn = columns.Count;
 
-                Range StartCell = sheet.Cells[1, 1];
-                Range EndCell = sheet.Cells[maxRow, maxColumn];
-                Range writeRange = sheet.Range[StartCell, EndCell];
+                Range startCell = sheet.Cells[1, 1];
+                Range endCell = sheet.Cells[maxRow, maxColumn];
+                Range writeRange = sheet.Range[startCell, endCell];
                 // The whole block is written in one Value2 assignment instead of cell by cell.
                 writeRange.Value2 = columns.To2dArray();
 
-                ColorSheet(sheet, maxRow, maxColumn, samlpeMetricsIterator);
+                ColorSheet(sheet, maxRow, maxColumn, sampleMetricsIterator);
             }
             catch (Exception)
             {

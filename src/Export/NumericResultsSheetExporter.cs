@@ -26,19 +26,19 @@ namespace Chameleon.Export
                 // message.
                 var totalResultsIterator = sectionIterator.First().IteratorItems;
 
-                var rows = new List<List<object>> { GetDescriptionColumn(totalResultsIterator) };
-                rows.AddRange(sectionIterator.Select(o => GetSectorExportResult(o, totalResultsIterator)));
+                var columns = new List<List<object>> { GetDescriptionColumn(totalResultsIterator) };
+                columns.AddRange(sectionIterator.Select(o => GetSectorExportResult(o, totalResultsIterator)));
 
                 // Every column has the same length as the description column, so its count gives
                 // the row count.
-                var rowsCount = rows[0].Count;
-                var columnsCount = rows.Count;
+                var rowsCount = columns[0].Count;
+                var columnsCount = columns.Count;
                 Excel.Range start = sheet.Cells[1, 1];
                 Excel.Range end = sheet.Cells[rowsCount, columnsCount];
                 Excel.Range range = sheet.Range[start, end];
                 // The list of columns is written as a single 2D block, so one COM call fills the
                 // whole sheet.
-                range.Value2 = rows.To2dArray();
+                range.Value2 = columns.To2dArray();
                 ColorSheet(sheet, rowsCount, columnsCount, totalResultsIterator);
             }
             catch (Exception e)
@@ -68,7 +68,7 @@ namespace Chameleon.Export
         /// </summary>
         private static List<object> GetSectorExportResult(NumericSectionIterator sectionResults,  List<NumericSectionIteratorItem> allItems)
         {
-            var exportRow = new List<object>
+            var exportColumn = new List<object>
             {
                 sectionResults.SectionName,
                 sectionResults.SectorsArea.ToNumberString(),
@@ -77,32 +77,32 @@ namespace Chameleon.Export
 
             foreach (var sectorItem in allItems)
             {
-                exportRow.Add("");
+                exportColumn.Add("");
 
                 var itemCalcResults = sectionResults.GetSectorCalculatedResults(sectorItem);
 
                 if (itemCalcResults != null)
                 {
                     if (sectorItem.Type != ObjectDimension.Point)
-                        exportRow.Add(itemCalcResults.Area.ToNumberString());
+                        exportColumn.Add(itemCalcResults.Area.ToNumberString());
 
                     foreach (var item in itemCalcResults.Calculations)
                     {
-                        exportRow.Add(item.Value.ToNumberString());
+                        exportColumn.Add(item.Value.ToNumberString());
                     }
                 }
                 else
                 {
                     if (sectorItem.Type != ObjectDimension.Point)
-                        exportRow.Add("-");
+                        exportColumn.Add("-");
                     foreach (var item in sectorItem.SectionFunctionCalculations.Calculations)
                     {
-                        exportRow.Add("-");
+                        exportColumn.Add("-");
                     }
                 }
             }
 
-            return exportRow;
+            return exportColumn;
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace Chameleon.Export
         /// </summary>
         private static List<object> GetDescriptionColumn(List<NumericSectionIteratorItem> allItems)
         {
-            var exportRow = new List<object>
+            var exportColumn = new List<object>
             {
                 "Sectors ➞",
                 "Sector area",
@@ -120,20 +120,20 @@ namespace Chameleon.Export
 
             foreach (var sectorItem in allItems)
             {
-                exportRow.Add(sectorItem.Name);
+                exportColumn.Add(sectorItem.Name);
 
                 if(sectorItem.Type == ObjectDimension.Building)
-                    exportRow.Add("Floor area");
+                    exportColumn.Add("Floor area");
                 if (sectorItem.Type == ObjectDimension.Area)
-                    exportRow.Add("Area");
+                    exportColumn.Add("Area");
 
                 foreach (var calcResult in sectorItem.SectionFunctionCalculations.Calculations)
                 {
-                    exportRow.Add(calcResult.Key.Name);
+                    exportColumn.Add(calcResult.Key.Name);
                 }
             }
 
-            return exportRow;
+            return exportColumn;
         }
 
         /// <summary>
