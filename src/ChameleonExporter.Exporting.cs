@@ -29,17 +29,17 @@ namespace Chameleon
         /// Turns one analysis result into all the per-sheet row sets up front, so the exporter
         /// thread never reads the live analysis.
         /// </summary>
-        public static ExportTask FromAnalyzerResult(AnalyzerResults task) {
+        public static ExportTask FromAnalyzerResult(AnalyzerResults analyzerResults) {
             ExportTask exportTask = new ExportTask();
 
             // Prepare land use, floor dist and Numeric per category and per function
-            exportTask.LandUseCategory = ExcelUtils.PrepareChartSectionIterator(task, LandUseIterator.LandUseItemsFromCategoryResults);
-            exportTask.LandUseFunction = ExcelUtils.PrepareChartSectionIterator(task, LandUseIterator.LandUseItemsFromFunctionResults);
-            exportTask.FloorDistributionCategory = ExcelUtils.PrepareChartSectionIterator(task, FloorDistributionIterator.FloorDistributionItemsFromCategoryResults);
-            exportTask.FloorDistributionFunction = ExcelUtils.PrepareChartSectionIterator(task, FloorDistributionIterator.FloorDistributionItemsFromFunctionResults);
-            exportTask.NumericCategory = ExcelUtils.PrepareNumericSectionIterator(task, NumericSectionIteratorItem.NumericItemsFromCategoryResults);
-            exportTask.NumericFunction = ExcelUtils.PrepareNumericSectionIterator(task, NumericSectionIteratorItem.NumericItemsFromFunctionResults);
-            exportTask.Metrics = MetricsIterator.MetricItemsFromAggregatedResults(task); // Prepare Metrics
+            exportTask.LandUseCategory = ExcelUtils.PrepareChartSectionIterator(analyzerResults, LandUseIterator.LandUseItemsFromCategoryResults);
+            exportTask.LandUseFunction = ExcelUtils.PrepareChartSectionIterator(analyzerResults, LandUseIterator.LandUseItemsFromFunctionResults);
+            exportTask.FloorDistributionCategory = ExcelUtils.PrepareChartSectionIterator(analyzerResults, FloorDistributionIterator.FloorDistributionItemsFromCategoryResults);
+            exportTask.FloorDistributionFunction = ExcelUtils.PrepareChartSectionIterator(analyzerResults, FloorDistributionIterator.FloorDistributionItemsFromFunctionResults);
+            exportTask.NumericCategory = ExcelUtils.PrepareNumericSectionIterator(analyzerResults, NumericSectionIteratorItem.NumericItemsFromCategoryResults);
+            exportTask.NumericFunction = ExcelUtils.PrepareNumericSectionIterator(analyzerResults, NumericSectionIteratorItem.NumericItemsFromFunctionResults);
+            exportTask.Metrics = MetricsIterator.MetricItemsFromAggregatedResults(analyzerResults); // Prepare Metrics
             return exportTask;
         }
 
@@ -61,7 +61,7 @@ namespace Chameleon
         private readonly string _perCategorySheetName = "Results per category";
         private readonly string _floorDistributionCategorySheetName = "Floor area per category";
         private readonly string _floorDistributionFunctionSheetName = "Floor area per function";
-        private readonly string _landUseCategorySheet = "Land use per category";
+        private readonly string _landUseCategorySheetName = "Land use per category";
         private readonly string _landUseFunctionSheetName = "Land use per function";
 
 
@@ -310,7 +310,7 @@ namespace Chameleon
                     MetricsSheetExporter.ExportSheet(sheet, exportTask.Metrics);
 
                     // Land use per category, per function or sub function
-                    sheet = _workBook.GetOrCreateSheet(_landUseCategorySheet, _landUsePerCategoryExporter.PrepareSheet);
+                    sheet = _workBook.GetOrCreateSheet(_landUseCategorySheetName, _landUsePerCategoryExporter.PrepareSheet);
                     _landUsePerCategoryExporter.ExportSheet(sheet, exportTask.LandUseCategory);
                     sheet = _workBook.GetOrCreateSheet(_landUseFunctionSheetName, _landUsePerFunctionExporter.PrepareSheet);
                     _landUsePerFunctionExporter.ExportSheet(sheet, exportTask.LandUseFunction);
@@ -337,10 +337,8 @@ namespace Chameleon
                     _excel.ScreenUpdating = true;
                     _excel.DisplayAlerts = true;
 
-                    // Ticks are 100 ns, so dividing by 10000 gives milliseconds, e.g. 25,000,000
-                    // ticks is 2500 ms.
                     RhinoConsoleLogger.Log(
-                        $"Excel export done in: {(DateTime.Now.Ticks - exportStart) / 10000L} ms");
+                        $"Excel export done in: {(DateTime.Now.Ticks - exportStart) / TimeSpan.TicksPerMillisecond} ms");
                     
                 }
                 catch (Exception e) {
