@@ -257,7 +257,7 @@ namespace Chameleon.Export
             }
             if (categoryTypes.ContainsKey(ChameleonObjectType.SolarPanel))
             {
-                Utils.SetSubHeadingFormatting(sheet, i, categoryTypes[ChameleonObjectType.SolarPanel].Count(), ChamiGraphics.SolaPanelsLight.ToSystemColor());
+                Utils.SetSubHeadingFormatting(sheet, i, categoryTypes[ChameleonObjectType.SolarPanel].Count(), ChamiGraphics.SolarPanelsLight.ToSystemColor());
                 i += ExcelFields.SolarPanelsExcelFields.Count + 3;
             }
             if (categoryTypes.ContainsKey(ChameleonObjectType.Farm))

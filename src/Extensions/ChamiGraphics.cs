@@ -17,7 +17,7 @@ namespace Chameleon.Extensions
     {
         public static Color Black = Color.FromArgb(0, 0, 0, 255);
         public static Color TextColor = Color.FromArgb(46, 47, 48, 255);
-        public static Color Backgroung = Color.FromArgb(234, 236, 240, 255);
+        public static Color Background = Color.FromArgb(234, 236, 240, 255);
         public static Color LightGray = Color.FromArgb(225, 225, 225, 255);
         public static Color MediumGray = Color.FromArgb(205, 205, 205, 255);
         public static Color DarkGray = Color.FromArgb(185, 185, 185, 255);
@@ -33,7 +33,7 @@ namespace Chameleon.Extensions
         public static Color Parkings = Color.FromArgb(21, 88, 212, 255);
         public static Color BikeParkings = Color.FromArgb(21, 199, 212, 255);
         public static Color Greenery = Color.FromArgb(45, 250, 113, 255);
-        public static Color SolaPanels = Color.FromArgb(230, 197, 37, 255);
+        public static Color SolarPanels = Color.FromArgb(230, 197, 37, 255);
         public static Color Farms = Color.FromArgb(212, 132, 21, 255);
 
         // 1D categories
@@ -43,7 +43,7 @@ namespace Chameleon.Extensions
         public static Color ParkingsLight = Color.FromArgb(208, 221, 246, 255);
         public static Color BikeParkingsLight = Color.FromArgb(208, 243, 246, 255);
         public static Color GreeneryLight = Color.FromArgb(213, 254, 226, 255);
-        public static Color SolaPanelsLight = Color.FromArgb(247, 237, 189, 255);
+        public static Color SolarPanelsLight = Color.FromArgb(247, 237, 189, 255);
         public static Color FarmsLight = Color.FromArgb(242, 218, 184, 255);
 
         public static Color TreeLight = Color.FromArgb(198, 224, 201, 255);
@@ -131,16 +131,16 @@ namespace Chameleon.Extensions
             Vector3d w = xAxis * flagWidth;
             // A padding of half a unit on each side. The first point is repeated at the end to
             // close the polyline.
-            List<Point3d> r = new List<Point3d> { 
+            List<Point3d> outline = new List<Point3d> { 
                 root - xAxis*0.5 - yAxis*0.5,
                 root + xAxis*0.5 - yAxis*0.5 + w, 
                 root + xAxis*0.5 + h + w, 
                 root - xAxis*0.5 + h, 
                 root - xAxis*0.5 - yAxis*0.5 
             };
-            display.DrawPolyline(r, color, 1);
+            display.DrawPolyline(outline, color, 1);
             // Fill alpha 120 keeps the geometry behind the flag partly visible.
-            display.DrawPolygon(r, System.Drawing.Color.FromArgb(120, 237, 245, 244), true);
+            display.DrawPolygon(outline, System.Drawing.Color.FromArgb(120, 237, 245, 244), true);
         }
     }
 }

@@ -132,7 +132,7 @@ namespace Chameleon.UI.Components
 
         private void DrawBoundaries()
         {
-            _graphics.FillEllipse(ChamiGraphics.Backgroung, _inner);
+            _graphics.FillEllipse(ChamiGraphics.Background, _inner);
         }
     }
 }

@@ -93,7 +93,7 @@ namespace Chameleon.UI.Dalnotra.Sections
       if (sectorResults.SectorGreeneryArea != 0)
         AddBar(layout, "Greenery", Extensions.ChamiGraphics.Greenery, sectorResults.SectorGreeneryArea / totalarea, sectorResults.SectorGreeneryArea, width);
       if (sectorResults.SectorSolarPanelsArea != 0)
-        AddBar(layout, "Solar panels", Extensions.ChamiGraphics.SolaPanels, sectorResults.SectorSolarPanelsArea / totalarea, sectorResults.SectorSolarPanelsArea, width);
+        AddBar(layout, "Solar panels", Extensions.ChamiGraphics.SolarPanels, sectorResults.SectorSolarPanelsArea / totalarea, sectorResults.SectorSolarPanelsArea, width);
       if (sectorResults.SectorFarmsArea != 0)
         AddBar(layout, "Farms", Extensions.ChamiGraphics.Farms, sectorResults.SectorFarmsArea / totalarea, sectorResults.SectorFarmsArea, width);
     }
