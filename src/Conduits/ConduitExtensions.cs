@@ -31,8 +31,7 @@ namespace Chameleon.Conduits
 
             foreach (var calc in functionCalculations.Calculations)
             {
-                var calcResult = GetExpressionString(calc.Key.Name, calc.Value);
-                result += calcResult;
+                result += GetExpressionString(calc.Key.Name, calc.Value);
             }
 
             return result;
@@ -79,9 +78,9 @@ namespace Chameleon.Conduits
         {
             // The label sits 3 units above the object's top: centre Z plus half the height.
             Point3d textLocation = new Point3d(calculations.CenterPoint.X, calculations.CenterPoint.Y, calculations.CenterPoint.Z + calculations.OriginalObjectHeight/2 + 3);
-            var textOuput = GetConduitFlagData(calculations, aggregateByFunction);
+            var textOutput = GetConduitFlagData(calculations, aggregateByFunction);
 
-            display.PrintText(textOuput, textLocation, calculations.IsValid ? calculations.LayerColor : Color.Red);
+            display.PrintText(textOutput, textLocation, calculations.IsValid ? calculations.LayerColor : Color.Red);
         }
 
 
@@ -103,20 +102,20 @@ namespace Chameleon.Conduits
         private static void PrintText(this DisplayPipeline display, string text, Point3d location, Color color)
         {
 
-            string[] splitted = text.Split('\n');
-            int maxLenght = 0;
+            string[] lines = text.Split('\n');
+            int maxLength = 0;
 
             // Max() throws on an empty sequence, but Split always returns at least one element,
             // even for an empty string.
-            var maxLenghtStr = splitted.Max(o => o.Length);
-            if (maxLenghtStr > maxLenght)
-                maxLenght = maxLenghtStr;
+            var longestLineLength = lines.Max(o => o.Length);
+            if (longestLineLength > maxLength)
+                maxLength = longestLineLength;
 
 
             // Width is estimated at 0.45 units per character of the longest line, and height at
             // one unit per line. This fits the 0.65 text height in DrawTextFlag.
-            var flagWidth = maxLenght * 0.45;
-            var flagHeight = splitted.Length;
+            var flagWidth = maxLength * 0.45;
+            var flagHeight = lines.Length;
             var plane = display.FindPlaneOrientedToCamera(location, flagWidth, flagHeight);
 
 

@@ -53,12 +53,10 @@ namespace Chameleon.Extensions
 
             var json = (string)rhinoObject.Geometry.UserDictionary[_metricsGoalsOverride];
 
-            var res = JsonConvert.DeserializeObject<Dictionary<Guid, double>>(json, new JsonSerializerSettings
+            return JsonConvert.DeserializeObject<Dictionary<Guid, double>>(json, new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.None
             });
-
-            return res;
         }
 
         /// <summary>
@@ -136,7 +134,7 @@ namespace Chameleon.Extensions
             if (string.IsNullOrEmpty(text)) return null;
 
             var layerTable = doc.Layers;
-            var layerIndex = layerTable.Add(new Layer { Name = string.Join("_", text) });
+            var layerIndex = layerTable.Add(new Layer { Name = text });
             return doc.Layers[layerIndex];
         }
 
