@@ -21,8 +21,7 @@ namespace Chameleon.Import
         {
             // Uses the document's Earth anchor point and model units to map model coordinates to
             // geographic ones.
-            var xform = EarthAnchorPoint.GetModelToEarthTransform(ActiveDoc.ModelUnitSystem);
-            return xform;
+            return EarthAnchorPoint.GetModelToEarthTransform(ActiveDoc.ModelUnitSystem);
         }
 
         /// <summary>

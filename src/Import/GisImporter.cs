@@ -93,7 +93,7 @@ namespace Chameleon.Import
           };
         }
 
-        var c = 0;
+        var importedCount = 0;
         var layerDef = layers[0].GetLayerDefn();
         long objectsCount = layers[0].GetFeatureCount(0);
         Application.Instance.Invoke(() => modal.SetDetectedObjectsCount(objectsCount));
@@ -104,7 +104,7 @@ namespace Chameleon.Import
           {
             Points(feat, coordTransform, layerDef, selectedLayerIndex, doc);
             Decompose(feat, coordTransform, layerDef, selectedLayerIndex, doc);
-            ++c;
+            ++importedCount;
           }
         }
       }
@@ -161,8 +161,7 @@ namespace Chameleon.Import
       }
       coordTransform.TransformPoint(xyz);
       var point = new Point3d() { X = xyz[0], Y = xyz[1], Z = xyz[2] };
-      var transformedPoint = CoordUtils.WGSToXYZ(point);
-      return transformedPoint;
+      return CoordUtils.WGSToXYZ(point);
     }
 
     private void Decompose(Feature feat, CoordinateTransformation coordTransform, FeatureDefn def, int layerIndex, RhinoDoc doc)
