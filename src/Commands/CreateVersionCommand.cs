@@ -68,8 +68,8 @@ public class CreateVersionCommand : Command
         
         // INITIALIZE VERSION OBJECTS & LAYER    
         DesignVersion version = new() { Id = Guid.NewGuid(), Name = name };
-        Guid copyId = settings.AddVersion(version);
-        settings.SetVersion(copyId);
+        Guid versionId = settings.AddVersion(version);
+        settings.SetVersion(versionId);
             
         // Without initialization, the new version is selected but no layers are created or shown
         // for it.

@@ -44,11 +44,11 @@ public class SelectVersionCommand : Command
 	
 	protected override Result RunCommand(Rhino.RhinoDoc doc, RunMode mode)
 	{
-		var getVersion = "";
-		var result = RhinoGet.GetString("Enter version id", false, ref getVersion);
+		var versionIdText = "";
+		var result = RhinoGet.GetString("Enter version id", false, ref versionIdText);
 
 		// Cancelled input or text that is not a GUID ends the command without changes.
-		if (result != Result.Success || !Guid.TryParse(getVersion, out var versionId))
+		if (result != Result.Success || !Guid.TryParse(versionIdText, out var versionId))
 		{
 			return Result.Nothing;
 		}
