@@ -71,25 +71,25 @@ namespace Chameleon.Export
                 .ToList();
         }
 
-        public NumericSectionIteratorItem(AggregatedCategoryResults totalAggregationdResult, SimpleCategory category)
+        public NumericSectionIteratorItem(AggregatedCategoryResults aggregatedResults, SimpleCategory category)
         {
             Category = category;
             Name = category.Name;
             Type = category.ObjectFunction.Type;
             // The indexer throws if the category is missing, so only keys taken from
             // CategoryResults should be passed in.
-            SectionFunctionCalculations = totalAggregationdResult.CategoryResults[category];
+            SectionFunctionCalculations = aggregatedResults.CategoryResults[category];
             var categoryLayer = ChameleonPlugIn.Instance.DocumentSettingsHandler.GetObjectCategoryLayer(category.Id);
             // Falls back to a light grey when no layer is registered for the category.
             Color =  categoryLayer?.Color ?? Color.FromArgb(242, 242, 242);
         }
-        public NumericSectionIteratorItem(AggregatedCategoryResults totalAggregationdResult, ObjectFunction objectFunction)
+        public NumericSectionIteratorItem(AggregatedCategoryResults aggregatedResults, ObjectFunction objectFunction)
         {
             ObjectFunction = objectFunction;
             Name = objectFunction.Name;
             Type = objectFunction.Type;
             Color = objectFunction.Color;
-            SectionFunctionCalculations = totalAggregationdResult.FunctionResults[objectFunction];
+            SectionFunctionCalculations = aggregatedResults.FunctionResults[objectFunction];
         }
 
         /// <summary>

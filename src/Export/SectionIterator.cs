@@ -18,9 +18,9 @@ namespace Chameleon.Export
     /// </summary>
     public static List<SectionIterator> FromFunctionAggregationResults(AnalyzerResults analyzerResults)
     {
-      var totalAggregationdResult = analyzerResults.GetTotalResults();
-      return totalAggregationdResult.FunctionResults.Where((o) => o.Key != ObjectFunction.BuildingsFunction).OrderBy((o) => o.Key)
-        .Select((o) => new SectionIterator(totalAggregationdResult, o.Key)).ToList();
+      var totalAggregatedResult = analyzerResults.GetTotalResults();
+      return totalAggregatedResult.FunctionResults.Where((o) => o.Key != ObjectFunction.BuildingsFunction).OrderBy((o) => o.Key)
+        .Select((o) => new SectionIterator(totalAggregatedResult, o.Key)).ToList();
     }
 
     /// <summary>
@@ -28,9 +28,9 @@ namespace Chameleon.Export
     /// </summary>
     public static List<SectionIterator> FromCategoryAggregationResults(AnalyzerResults analyzerResults)
     {
-      var totalAggregationdResult = analyzerResults.GetTotalResults();
-      return totalAggregationdResult.CategoryResults.Where((o) => o.Key != SimpleCategory.BuildingsCategory).OrderBy((o) => o.Key)
-        .Select((o) => new SectionIterator(totalAggregationdResult, o.Key)).ToList();
+      var totalAggregatedResult = analyzerResults.GetTotalResults();
+      return totalAggregatedResult.CategoryResults.Where((o) => o.Key != SimpleCategory.BuildingsCategory).OrderBy((o) => o.Key)
+        .Select((o) => new SectionIterator(totalAggregatedResult, o.Key)).ToList();
     }
 
     public string Name { get; private set; }
@@ -42,12 +42,12 @@ namespace Chameleon.Export
     /// Category section; its colour comes from the category's layer, or light grey (242, 242, 242)
     /// when no layer is found.
     /// </summary>
-    public SectionIterator(AggregatedCategoryResults totalAggregationdResult, SimpleCategory category)
+    public SectionIterator(AggregatedCategoryResults totalAggregatedResult, SimpleCategory category)
     {
       _category = category;
       Name = category.Name;
       Type = category.ObjectFunction.Type;
-      SectionFunctionCalculations = totalAggregationdResult.CategoryResults[category];
+      SectionFunctionCalculations = totalAggregatedResult.CategoryResults[category];
 
       var layer = ChameleonPlugIn.Instance.DocumentSettingsHandler.GetObjectCategoryLayer(category.Id);
       Color = layer?.Color ?? Color.FromArgb(242, 242, 242);
@@ -57,14 +57,14 @@ namespace Chameleon.Export
     /// <summary>
     /// Function section; its colour is the function's own colour.
     /// </summary>
-    public SectionIterator(AggregatedCategoryResults totalAggregationdResult, ObjectFunction objectFunction)
+    public SectionIterator(AggregatedCategoryResults totalAggregatedResult, ObjectFunction objectFunction)
     {
       _objectFunction = objectFunction;
       Name = objectFunction.Name;
       Type = objectFunction.Type;
       Color = objectFunction.Color;
 
-      SectionFunctionCalculations = totalAggregationdResult.FunctionResults[objectFunction];
+      SectionFunctionCalculations = totalAggregatedResult.FunctionResults[objectFunction];
     }
 
     /// <summary>
