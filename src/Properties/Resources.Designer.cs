@@ -58,7 +58,7 @@ namespace Chameleon.Properties {
         }
         
         /// <summary>
-        ///   Searches for a resource localized icon for chamelon logo icon (bigger version).
+        ///   Searches for a resource localized icon for Chameleon logo icon (bigger version).
         /// </summary>
         internal static System.Drawing.Icon chameleon_logo {
             get {
@@ -78,7 +78,7 @@ namespace Chameleon.Properties {
         }
         
         /// <summary>
-        ///   Searches for a resource localized icon for chamelon logo icon.
+        ///   Searches for a resource localized icon for Chameleon logo icon.
         /// </summary>
         internal static System.Drawing.Icon logo {
             get {
